@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Resources;
+
+namespace App.Selection
+{
+    internal static class VersionInfo
+    {
+        internal const string Version = "1.7.4";
+
+        /// <summary>
+        /// Computed once on first use, then served from the field.
+        /// </summary>
+        internal static string GetAssemblyHash()
+        {
+            if (自替换程序路径 == null)
+            {
+                自替换程序路径 = ManifestVerifier.ComputeFileSha256(Assembly.GetExecutingAssembly().Location);
+            }
+            return 自替换程序路径;
+        }
+
+        private static string 自替换程序路径;
+
+        /// <summary>
+        /// Reports the running version and the hash of the running file.
+        /// </summary>
+        internal static Dictionary<string, object> CreateManifestSeed()
+        {
+            return new Dictionary<string, object>
+            {
+                { StringTable.GetString116(), StringTable.CachedString577() },
+                { StringTable.CachedString705(), VersionInfo.GetAssemblyHash() },
+            };
+        }
+    }
+}
