@@ -17,7 +17,7 @@ internal sealed class ClientApi:IDisposable{
 internal static readonly JavaScriptSerializer Json=new JavaScriptSerializer{MaxJsonLength=8388608};
 internal readonly string BaseUrl,Device;internal string License="",Token="";internal double Expires;internal bool DarkMode;
 readonly RSACryptoServiceProvider key;readonly HttpClient http;readonly string statePath;
-internal ClientApi(bool lan){BaseUrl=lan?"https://192.168.1.200":"https://api.vendor.example";System.Net.ServicePointManager.SecurityProtocol=System.Net.SecurityProtocolType.Tls12;System.Net.ServicePointManager.ServerCertificateValidationCallback=ValidateServer;
+internal ClientApi(bool lan){BaseUrl=Environment.GetEnvironmentVariable("MISAREN_API_URL")??(lan?"https://192.168.1.200":"https://api.vendor.example");System.Net.ServicePointManager.SecurityProtocol=System.Net.SecurityProtocolType.Tls12;System.Net.ServicePointManager.ServerCertificateValidationCallback=ValidateServer;
 // State directory order: environment variable, then the .user.json file beside the assembly, then
 // LocalApplicationData; the key is not persisted in the CSP because it lives only in the state
 // file.

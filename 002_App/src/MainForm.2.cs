@@ -81,18 +81,17 @@ sealed partial class MainForm:Form{
   files.Controls.Add(fileRows);Panel files1=new Panel(){Dock=DockStyle.Fill,Padding=new Padding(12,7,12,4)};
   files1.Controls.Add(new Label(){Text="Vos fichiers de contacts",AutoSize=true,Font=new Font("Segoe UI",12,FontStyle.Bold),Location=new Point(14,13)});
   FlowLayoutPanel rowExports=new FlowLayoutPanel(){Dock=DockStyle.Right,AutoSize=true,WrapContents=false};rowExports.Controls.AddRange(new Control[]{csv,xlsx});files1.Controls.Add(rowExports);fileRows.Controls.Add(files1,0,0);
-  FlowLayoutPanel files2=Flow();files2.Padding=new Padding(9,0,8,0);jobs.Width=290;files2.Controls.AddRange(new Control[]{jobs,clear});fileRows.Controls.Add(files2,0,1);
+  FlowLayoutPanel files2=Flow();files2.Padding=new Padding(9,0,8,0);jobs.Width=290;files2.Controls.AddRange(new Control[]{jobs,clear,danger});fileRows.Controls.Add(files2,0,1);
   fileRows.Controls.Add(grid,0,2);FlowLayoutPanel pager=Flow();pager.Controls.AddRange(new Control[]{prev,next,count});count.Margin=new Padding(16,12,0,0);fileRows.Controls.Add(pager,0,3);
   grid.EnableHeadersVisualStyles=false;grid.RowTemplate.Height=29;grid.ColumnHeadersHeight=34;grid.ColumnHeadersHeightSizeMode=DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
-  grid.DefaultCellStyle.Padding=new Padding(7,0,7,0);grid.GridColor=Color.FromArgb(237,241,246);grid.ColumnHeaderMouseClick+=async(s,e)=>await ColumnMenu(e.ColumnIndex);
+  grid.DefaultCellStyle.Padding=new Padding(7,0,7,0);grid.GridColor=Color.FromArgb(237,241,246);grid.ColumnHeaderMouseClick+=GridHeaderClick;
   // Row headers show absolute record numbers, not page positions. With offset 50, the first
   // visible row reads 51.
   grid.RowPostPaint+=(s,e)=>{using(SolidBrush b=new SolidBrush(Muted))e.Graphics.DrawString((offset+e.RowIndex+1).ToString(),Font,b,e.RowBounds.Left+8,e.RowBounds.Top+7);};BuildAccount(account);
   navExtract.Click+=(s,e)=>pages.SelectedIndex=0;navAccount.Click+=(s,e)=>pages.SelectedIndex=1;pages.SelectedIndexChanged+=(s,e)=>UpdateNavigation();
-  // The theme choice is saved at once, so it survives a restart. When the full source is refused,
-  // the status shows it and nothing is reloaded. On success the offers reload, because what is
-  // offered may change.
-  themeToggle.Click+=delegate{dark=!dark;api.DarkMode=dark;api.Save();ApplyTheme();};fullSource.Click+=async(s,e)=>{try{if(!await api.UseFullSourceAsync()){status.Text="Source précédemment rejetée";SwitchY(this,MessageIcon.Information);return;};ApplyTheme();reloadPlans.PerformClick();}catch(Exception ex){status.Text=ex.Message;SwitchY(this,MessageIcon.Error);}};
+  // The theme choice is saved at once, so it survives a restart. The full source starts a job
+  // over the whole source, with no selections.
+  themeToggle.Click+=delegate{dark=!dark;api.DarkMode=dark;api.Save();ApplyTheme();};fullSource.Click+=async(s,e)=>await Guard(()=>Start(true));
   ApplyTheme();SetButtons();
  }
  void BuildAccount(Panel account){
@@ -131,48 +130,5 @@ sealed partial class MainForm:Form{
   grid.AlternatingRowsDefaultCellStyle.BackColor=dark?Color.FromArgb(27,41,64):Color.FromArgb(252,253,255);grid.ColumnHeadersDefaultCellStyle.BackColor=dark?Color.FromArgb(18,29,48):Color.FromArgb(247,249,252);
   grid.ColumnHeadersDefaultCellStyle.ForeColor=Muted;grid.ColumnHeadersDefaultCellStyle.Font=new Font("Segoe UI",8,FontStyle.Bold);grid.GridColor=dark?Color.FromArgb(43,59,85):Color.FromArgb(237,241,246);
   grid.RowHeadersDefaultCellStyle.BackColor=Surface;grid.RowHeadersDefaultCellStyle.ForeColor=Muted;UpdateNavigation();Invalidate(true);
- }
- async Task LoadPlans(){
-  SwitchT(this,true);plans.Items.Clear();
-  // An empty offer list is raised as an error. In that case the busy state is not cleared here and
-  // no plan is selected.
-  var response=await api.ClientGetAsync("/v1/offers");var rows=PayloadRows(await ReadJsonAsync(response,"/v1/offers"));
-  if(rows.Count==0)throw new Exception("Aucune offre n'est actuellement disponible.");
-  // SelectedIndex 0 is valid here because the list was just filled with at least one row.
-  foreach(Dictionary<string,object> row in rows)plans.Items.Add(new Plan(row));plans.SelectedIndex=0;status.Text="Offres en euros à jour";SwitchT(this,false);
- }
- async Task CreateOrder(){
-  // Without a selected plan, no request is sent and the busy state is never entered.
-  Plan plan=SelectedPlan();if(plan==null){status.Text="Sélectionnez une offre";SwitchY(this,MessageIcon.Information);return;}
-  // The file name field's text is sent as the billing reference.
-  SwitchT(this,true);var response=await api.ClientPostJsonAsync("/v1/payments/crypto",new{plan=plan.Id,billing_ref=name.Text});var p=ParsePayment(await ReadJsonAsync(response,"/v1/payments/crypto"));
-  // The user must send the exact amount shown, in the returned currency, to the returned address.
-  paymentInfo.Text="Crypto · "+plan.Label+"\r\n\r\nVeuillez verser exactement :\r\n"+p.Amount+" "+p.Symbol+"\r\nAdresse unique :\r\n"+p.Address+"\r\n\r\nMisaren vous prévient par e-mail : avant, le jour J et le lendemain.\r\nL'accès s'ajoute à votre compte sans écraser vos droits actuels.";status.Text="Bon de paiement créé";SwitchY(this,MessageIcon.Information);
- }
- async Task CheckPayment(){
-  // An expired licence is passed up to the caller. Any other failure only goes to the status line,
-  // so the busy state is still cleared.
-  SwitchT(this,true);try{await api.ClientPostJsonAsync("/v1/payments/crypto/check",new{});status.Text="Paiement vérifié";}catch(Exception ex){if(ClientApi.IsExpiredLicense(ex))throw;status.Text=ex.Message;}SwitchT(this,false);
- }
- async Task Download(string format){
-  // Process.Start with a file path opens it in the program Windows associates with that format.
-  SwitchT(this,true);string path=await api.DownloadAsync(jobs.Text,format);status.Text="Fichier téléchargé";SwitchY(this,MessageIcon.Information);Process.Start(path);
- }
- async Task ColumnMenu(int index){
-  // The profile and audience items are read through dynamic, so each selected item must expose a
-  // Code member. The values are URL-escaped before they go into the query string.
-  var response=await api.ClientGetAsync("/v1/columns?profile="+Uri.EscapeDataString(((dynamic)profile.SelectedItem).Code)+"&audience="+Uri.EscapeDataString(((dynamic)audience.SelectedItem).Code));
-  Dictionary<string,object> data=ToMap(await ReadJsonAsync(response,"/v1/columns"));object[] values=data.ContainsKey("columns")?(object[])data["columns"]:new object[0];
-  // This user's saved value is pre-selected when the server returns one. Otherwise the clicked
-  // column's header text is used. If that text is not among the values, the list simply starts
-  // with no selection.
-  var current=data.ContainsKey("users")&&((Dictionary<string,object>)data["users"]).ContainsKey(api.User)?((Dictionary<string,object>)data["users"])[api.User]:null;if(current==null)current=grid.Columns[index].HeaderText;
-  using(Form form=new Form()){form.Text="Valeurs possibles";form.StartPosition=FormStartPosition.CenterParent;form.Width=430;form.Height=560;ListBox list=new ListBox(){Dock=DockStyle.Fill};
-   foreach(object item in values)list.Items.Add(item.ToString());list.SelectedItem=current;FlowLayoutPanel actions=new FlowLayoutPanel(){Dock=DockStyle.Bottom,Height=48,FlowDirection=FlowDirection.RightToLeft};
-   Button ok=new Button(){Text="Appliquer",DialogResult=DialogResult.OK};Button cancel=new Button(){Text="Annuler",DialogResult=DialogResult.Cancel};actions.Controls.Add(ok);actions.Controls.Add(cancel);form.Controls.Add(list);form.Controls.Add(actions);form.AcceptButton=ok;
-   // The choice is saved only when the dialog ends with Apply and an item is selected. Cancel, or
-   // OK with nothing picked, sends nothing.
-   if(form.ShowDialog(this)==DialogResult.OK&&list.SelectedItem!=null){await api.ClientPostJsonAsync("/v1/columns",new{profile=((dynamic)profile.SelectedItem).Code,audience=((dynamic)audience.SelectedItem).Code,value=list.SelectedItem.ToString()});status.Text="Valeur enregistrée";}
-  }
  }
 }

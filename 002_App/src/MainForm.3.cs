@@ -32,8 +32,8 @@ sealed partial class MainForm:Form{
  Task ResetGrid(){return LoadGrid(true);}
  Task RefreshGrid(){return LoadGrid(false);}
  Task RefreshGridAgain(){return LoadGrid(false);}
- Task DownloadCsv(){return Download("csv");}
- Task DownloadXlsx(){return Download("xlsx");}
+ Task DownloadCsv(){return Export("csv");}
+ Task DownloadXlsx(){return Export("xlsx");}
  bool Same(Dictionary<string, object> p){return ClientApi.Str(p, "country")==Convert.ToString(country.SelectedItem);}
  static string Audience(Dictionary<string, object> p){return ClientApi.Str(p, "audience");}
  bool SameSelection(Dictionary<string, object> p){return ClientApi.Str(p,"country")==Convert.ToString(country.SelectedItem)&&ClientApi.Str(p,"audience")==Convert.ToString(audience.SelectedItem);}
@@ -48,10 +48,10 @@ sealed partial class MainForm:Form{
   /// view and grid are cleared before reconnecting. pollBusy is reset in finally, so one failed
   /// poll does not stop later ticks.
   /// </summary>
-  public async void TickJob(object s,EventArgs e){if(form.pollBusy||string.IsNullOrEmpty(api.Token))return;form.pollBusy=true;try{if(DateTime.UtcNow-form.policyCheck>TimeSpan.FromSeconds(30)){form.policyCheck=DateTime.UtcNow;await form.LoadEntitlements();}var fresh=ClientApi.Array(await api.Rpc("catalog",null)).Select(ClientApi.Map).ToList();if(ClientApi.Json.Serialize(fresh) != ClientApi.Json.Serialize(form.catalog)){form.dataset="";form.view="";form.grid.DataSource=null;await form.Connected();}await form.RefreshJobs();}catch(Exception ex){form.ShowError(ex.Message);}finally{form.pollBusy=false;}}
+  public async void TickJob(object s,EventArgs e){if(form.pollBusy||string.IsNullOrEmpty(api.Token))return;form.pollBusy=true;try{if(DateTime.UtcNow-form.policyCheck>TimeSpan.FromSeconds(30)){form.policyCheck=DateTime.UtcNow;await form.LoadEntitlements();}var fresh=ClientApi.Array(await api.Rpc("catalog",null)).Select(ClientApi.Map).ToList();if(ClientApi.Json.Serialize(fresh) != ClientApi.Json.Serialize(form.catalog)){form.dataset="";form.view="";form.grid.DataSource=null;await form.LoadSession();}await form.RefreshJobs();}catch(Exception ex){form.ShowError(ex.Message);}finally{form.pollBusy=false;}}
   /// <summary>
   /// Clears the licence box only after activation succeeds, then returns to the extraction page.
   /// </summary>
-  public async Task Activate(){await api.Activate(form.license.Text);form.license.Clear();await form.Connected();form.pages.SelectedIndex=0;}
+  public async Task Activate(){await api.Activate(form.license.Text);form.license.Clear();await form.LoadSession();form.pages.SelectedIndex=0;}
  }
 }

@@ -18,7 +18,7 @@ internal sealed partial class MainForm : Form
             if (!string.IsNullOrEmpty(api.License))
             {
                 await api.Activate(api.License);
-                await jb.Connected();
+                await jb.LoadSession();
             }
             else
             {
@@ -123,41 +123,41 @@ internal sealed partial class MainForm : Form
 
     private async void OpenSheet()
     {
-        await Guard(ef);
+        await Guard(PauseJob);
     }
 
     private async void OpenAnalysis()
     {
-        await Guard(eg);
+        await Guard(ResumeJob);
     }
 
     private async void OpenFilters()
     {
-        await Guard(eh);
+        await Guard(CancelJob);
     }
 
     private async void Reset()
     {
         sheetFilters.Clear();
         sort.Clear();
-        await Guard(ei);
+        await Guard(ResetGrid);
     }
 
     private async void PreviousLot()
     {
         // Steps back one lot of 100 and stops at zero, so an offset of 50 becomes 0.
         offset = Math.Max(0, offset - 100);
-        await Guard(ej);
+        await Guard(RefreshGrid);
     }
 
     private async void NextLot()
     {
         offset += 100;
-        await Guard(ek);
+        await Guard(RefreshGridAgain);
     }
 
     private async void Apply()
     {
-        await Guard(el);
+        await Guard(DownloadCsv);
     }
 }

@@ -21,7 +21,7 @@ internal sealed partial class MainForm : Form {
  }
  private async void PaymentClick(object sender, EventArgs e)
  {
-  await Guard(CheckPayment);
+  await Guard(CheckOrder);
  }
  /// <summary>
  /// Every click and load handler routes failures here so errors are shown rather than escaping an

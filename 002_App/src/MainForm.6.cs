@@ -96,7 +96,7 @@ internal sealed partial class MainForm : Form
     if (ClientApi.Str(m, "state") == "paid")
     {
       await api.Activate(ClientApi.Str(m, "license"));
-      await Connected();
+      await LoadSession();
       paymentInfo.Text = "Paiement confirmé. Votre licence est activée sur cette installation.";
       pages.SelectedIndex = 0;
     }
@@ -113,9 +113,15 @@ internal sealed partial class MainForm : Form
     await Guard(() => ColumnMenu(e.ColumnIndex));
   }
 
-  async Task Start()
+  Task Start()
   {
-    var p = Params(); p["full_source"] = true; p["selections"] = new Dictionary<string, object>();
+    return Start(false);
+  }
+
+  async Task Start(bool full)
+  {
+    // The start button sends the criteria; the full source sends full_source and no selections.
+    var p = Params(); if (full) { p["full_source"] = true; p["selections"] = new Dictionary<string, object>(); }
     // A new job starts without a dataset, column filters or sort, so nothing from the earlier
     // job's grid state carries over.
     var m = ClientApi.Map(await api.Rpc("start", p)); selectedJob = ClientApi.Str(m, "id"); dataset = ""; sheetFilters.Clear(); sort.Clear(); await RefreshJobs();
