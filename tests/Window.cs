@@ -53,12 +53,19 @@ sealed class Window : IDisposable
         while (!Ui(condition)) { if (DateTime.UtcNow > end) throw new TimeoutException(what + " · " + Text("status")); Thread.Sleep(100); }
     }
 
+    /// <summary>A window whose start (with no stored licence: the account page and its offers) is done.</summary>
+    public static Window Opened(ClientApi api)
+    {
+        var w = new Window(api);
+        w.Until(() => w.Field<ComboBox>("plans").Items.Count > 0, "offers");
+        return w;
+    }
+
     /// <summary>Begins behind the licence check and loads the session as activation would, on the extraction page.</summary>
     public static Window Licensed(out ClientApi api)
     {
         api = Shared.Licensed();
-        var w = new Window(api);
-        w.Until(() => w.Field<ComboBox>("plans").Items.Count > 0, "offers");
+        var w = Opened(api);
         w.Run("LoadSession");
         w.Click("navExtract");
         return w;

@@ -35,9 +35,8 @@ public class WindowTests
     public void ActivationShowsTheErrorOfAnEmptyOrRefusedKeyAndKeepsIt()
     {
         using (var api = Shared.Client())
-        using (var w = new Window(api))
+        using (var w = Window.Opened(api))
         {
-            w.Until(() => w.Field<ComboBox>("plans").Items.Count > 0, "offers");
             w.Click("activate");
             w.Until(() => w.Text("status") == "Clé de licence manquante.", "empty key");
             w.Ui(() => w.Field<TextBox>("license").Text = "KEY-4");
@@ -51,9 +50,8 @@ public class WindowTests
     public void AnOrderShowsWhatToPayAndItsPaymentIsChecked()
     {
         using (var api = Shared.Client())
-        using (var w = new Window(api))
+        using (var w = Window.Opened(api))
         {
-            w.Until(() => w.Field<ComboBox>("plans").Items.Count > 0, "offers");
             Assert.False(w.Ui(() => w.Field<Button>("check").Enabled));
             w.Ui(() => w.Field<ComboBox>("plans").SelectedIndex = 1);
             w.Click("buy");
@@ -291,9 +289,8 @@ public class WindowTests
     public void TheThemeIsSavedAndTheSidebarSwitchesPages()
     {
         using (var api = Shared.Client())
-        using (var w = new Window(api))
+        using (var w = Window.Opened(api))
         {
-            w.Until(() => w.Field<ComboBox>("plans").Items.Count > 0, "offers");
             w.Click("navExtract");
             Assert.Equal(0, w.Ui(() => w.Field<PageHost>("pages").SelectedIndex)); Assert.Equal("Extraction de contacts", w.Text("pageTitle"));
             Assert.True(w.Ui(() => w.Field<Button>("start").Visible)); Assert.False(w.Ui(() => w.Field<Button>("activate").Visible));
