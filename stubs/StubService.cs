@@ -138,7 +138,7 @@ namespace Stubs
                 case "/client-api/v1/export":
                     if (!sessions.TryGetValue(token, out var key)) throw new Refusal(401, "Session à renouveler.");
                     Verify(request, path, body, token, key);
-                    if (path.EndsWith("/rpc")) return Op(Str(payload, "op"), payload.ContainsKey("payload") ? payload["payload"] as Dictionary<string, object> ?? new Dictionary<string, object>() : new Dictionary<string, object>(), token);
+                    if (path.EndsWith("/rpc")) return Op(Str(payload, "op"), Part(payload, "payload"), token);
                     return Export(payload, token, ref type);
                 default:
                     throw new Refusal(404, "Adresse inconnue.");
@@ -232,7 +232,7 @@ namespace Stubs
             var rows = contacts.Where(c => (string)c[0] == Str(profile, "id"));
             foreach (var step in steps)
             {
-                if (selections == null || !(selections.ContainsKey(step) && selections[step] is Dictionary<string, object> selection)) continue;
+                if (!(selections.ContainsKey(step) && selections[step] is Dictionary<string, object> selection)) continue;
                 var columns = ((object[])selection["columns"]).Select(c => Field(Convert.ToString(c))).ToArray();
                 var chosen = new HashSet<string>(((object[])selection["rows"]).Select(r => Tuple(((object[])r).Select(Convert.ToString))));
                 rows = rows.Where(c => chosen.Contains(Tuple(columns.Select(i => (string)c[i]))));
@@ -251,7 +251,7 @@ namespace Stubs
             var keys = ((object[])steps[index]["columns"]).Select(Convert.ToString).ToArray();
             var columns = keys.Select(Field).ToArray();
             // Options are narrowed by the selections of the steps before this one only.
-            var rows = Matching(profile, p.ContainsKey("selections") ? p["selections"] as Dictionary<string, object> : null, steps.Take(index).Select(s => Str(s, "id")))
+            var rows = Matching(profile, Part(p, "selections"), steps.Take(index).Select(s => Str(s, "id")))
                 .Select(c => columns.Select(i => c[i]).ToArray()).GroupBy(r => Tuple(r.Cast<string>())).Select(g => g.First())
                 .OrderBy(r => Tuple(r.Cast<string>()), StringComparer.CurrentCulture).ToList();
             int offset = Math.Max(0, (int)Num(p, "offset", 0)), limit = Math.Max(1, Math.Min(1000, (int)Num(p, "limit", 500)));
@@ -266,11 +266,11 @@ namespace Stubs
         {
             var profile = Profile(p);
             var steps = Filters(profile).Select(s => Str(s, "id")).ToList();
-            var selections = p.ContainsKey("selections") ? p["selections"] as Dictionary<string, object> : null;
+            var selections = Part(p, "selections");
             bool full = p.ContainsKey("full_source") && Convert.ToBoolean(p["full_source"]);
             if (full && !Convert.ToBoolean(((Dictionary<string, object>)data["entitlements"])["full_source"])) throw new Refusal(403, "La source complète n’est pas comprise dans votre licence.");
-            if (full && selections != null && selections.Count > 0) throw new Refusal(400, "La source complète ne prend pas de critères.");
-            if (!full && steps.Any(s => selections == null || !selections.ContainsKey(s))) throw new Refusal(400, "Choisissez au moins une valeur pour chaque critère.");
+            if (full && selections.Count > 0) throw new Refusal(400, "La source complète ne prend pas de critères.");
+            if (!full && steps.Any(s => !selections.ContainsKey(s))) throw new Refusal(400, "Choisissez au moins une valeur pour chaque critère.");
             var now = DateTime.UtcNow;
             var job = new Job { Id = "job-" + (jobs.Count + 1), Token = token, Started = now, Last = now, Matches = Matching(profile, selections, full ? new string[0] : steps).ToList() };
             job.Name = Str(p, "name") == "" ? Str(profile, "label") : Str(p, "name");
@@ -344,8 +344,8 @@ namespace Stubs
         {
             string dataset = Str(p, "dataset");
             var rows = Dataset(dataset, token);
-            var query = p.ContainsKey("query") ? p["query"] as Dictionary<string, object> ?? new Dictionary<string, object>() : new Dictionary<string, object>();
-            var filters = query.ContainsKey("filters") ? query["filters"] as Dictionary<string, object> ?? new Dictionary<string, object>() : new Dictionary<string, object>();
+            var query = Part(p, "query");
+            var filters = Part(query, "filters");
             var sort = query.ContainsKey("sort") ? query["sort"] as Dictionary<string, object> : null;
             // The view saves this query (filters and sort) for the value counts and the exports.
             string key = dataset + "\n" + Json.Serialize(filters) + "\n" + Json.Serialize(sort);
@@ -366,7 +366,7 @@ namespace Stubs
         object Values(Dictionary<string, object> p, string token)
         {
             string dataset = Str(p, "dataset");
-            var query = p.ContainsKey("query") ? p["query"] as Dictionary<string, object> ?? new Dictionary<string, object>() : new Dictionary<string, object>();
+            var query = Part(p, "query");
             var view = FindView(Str(query, "view"), dataset); string field = Str(query, "field"); int i = Field(field);
             // Counted under the view's other filters, so every value of the column can still be picked.
             var counts = Apply(Dataset(dataset, token), view.Filters, null, field).GroupBy(r => (string)r[i])
@@ -406,6 +406,8 @@ namespace Stubs
             }
         }
 
+        /// <summary>The dictionary under this key, or an empty one where there is none.</summary>
+        static Dictionary<string, object> Part(Dictionary<string, object> d, string k) { return d.ContainsKey(k) ? d[k] as Dictionary<string, object> ?? new Dictionary<string, object>() : new Dictionary<string, object>(); }
         static List<Dictionary<string, object>> List(object o) { return ((object[])o).Cast<Dictionary<string, object>>().ToList(); }
         static string Str(Dictionary<string, object> d, string k) { return d != null && d.ContainsKey(k) && d[k] != null ? Convert.ToString(d[k], CultureInfo.InvariantCulture) : ""; }
         static long Num(Dictionary<string, object> d, string k, long fallback) { return d.ContainsKey(k) && d[k] != null ? Convert.ToInt64(d[k]) : fallback; }
