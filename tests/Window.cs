@@ -13,6 +13,8 @@ using Xunit;
 sealed class Window : IDisposable
 {
     public MainForm Form;
+    /// <summary>The licensed client that Licensed made for this window; it goes with the window.</summary>
+    ClientApi licensed;
     static Control pump;
 
     /// <summary>One UI thread for every window: Mono posts the WinForms continuations through a control of the first UI thread.</summary>
@@ -65,7 +67,7 @@ sealed class Window : IDisposable
     public static Window Licensed(out ClientApi api)
     {
         api = Shared.Licensed();
-        var w = Opened(api);
+        var w = Opened(api); w.licensed = api;
         w.Run("LoadSession");
         w.Click("navExtract");
         return w;
@@ -106,5 +108,6 @@ sealed class Window : IDisposable
         });
     }
 
-    public void Dispose() { try { Ui(() => Form.Close()); } catch (Exception) { } }
+    /// <summary>Closes the window, then releases a licensed client on the UI thread: its poll still running there would otherwise sign with a key released under it, which Mono's RSA never finishes.</summary>
+    public void Dispose() { try { Ui(() => { Form.Close(); licensed?.Dispose(); }); } catch (Exception) { } }
 }

@@ -105,7 +105,6 @@ public class WindowTests
     {
         ClientApi api;
         using (var w = Window.Licensed(out api))
-        using (api)
         {
             Assert.Equal(new[] { "Belgique", "France", "Luxembourg" }, w.Ui(() => w.Field<ComboBox>("country").Items.Cast<string>().ToArray()));
             Assert.Equal("France", w.Text("country"));
@@ -144,7 +143,6 @@ public class WindowTests
     {
         ClientApi api;
         using (var w = Window.Licensed(out api))
-        using (api)
         {
             var c = w.Criteria();
             w.Until(() => Rows(c[0]) > 0, "options");
@@ -171,7 +169,6 @@ public class WindowTests
     {
         ClientApi api;
         using (var w = Window.Licensed(out api))
-        using (api)
         {
             w.Ui(() => w.Field<TextBox>("name").Text = "Suivi");
             w.Click("fullSource");
@@ -197,7 +194,6 @@ public class WindowTests
     {
         ClientApi api;
         using (var w = Window.Licensed(out api))
-        using (api)
         {
             w.CompletedJob();
             var grid = w.Field<DataGridView>("grid");
@@ -220,7 +216,6 @@ public class WindowTests
     {
         ClientApi api;
         using (var w = Window.Licensed(out api))
-        using (api)
         {
             w.CompletedJob();
             var grid = w.Field<DataGridView>("grid");
@@ -264,12 +259,13 @@ public class WindowTests
     {
         ClientApi api;
         using (var w = Window.Licensed(out api))
-        using (api)
         {
             Assert.False(w.Ui(() => w.Field<Button>("csv").Enabled)); Assert.False(w.Ui(() => w.Field<Button>("xlsx").Enabled));
             w.CompletedJob();
             w.Ui(() => w.Field<Dictionary<string, object>>("sheetFilters")["region"] = new Dictionary<string, object> { { "values", new[] { "Bretagne" } } });
             w.Run("LoadGrid", true);
+            // The job is over: the poll stops, so its refresh of the shared status line can't hide the export's message.
+            w.Ui(() => w.Field<System.Windows.Forms.Timer>("poll").Stop()); w.Until(() => !w.Field<bool>("pollBusy"), "poll idle");
             string csv = Path.Combine(Shared.State, "window.csv"), xlsx = Path.Combine(Shared.State, "window.xlsx");
             w.Ui(() => w.Form.BeginInvoke(new Action(() => w.Field<Button>("csv").PerformClick())));
             w.SaveAs(csv);
