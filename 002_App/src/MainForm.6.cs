@@ -37,8 +37,13 @@ internal sealed partial class MainForm : Form
     // filter.
     if (Convert.ToBoolean(m["has_more"])) menu.Items.Add("Plus de 200 valeurs : utilisez le filtre de texte ci-dessus.").Enabled = false;
     // When the menu closes, the warning's visibility is recomputed from the current selection
-    // filters, since a filter may have changed while the menu was open.
-    menu.Closed += (s, e) => danger.Visible = SelectionFilterActive();
+    // filters, since a filter may have changed while the menu was open. The menu is then disposed,
+    // once the click that closed it has run, as each header click makes a new one.
+    menu.Closed += (s, e) =>
+    {
+      danger.Visible = SelectionFilterActive();
+      BeginInvoke(new Action(menu.Dispose));
+    };
     // Row index -1 gives the header cell, so the menu opens just under the clicked column header.
     var r = grid.GetCellDisplayRectangle(index, -1, true);
     menu.Show(grid, new System.Drawing.Point(r.Left, r.Bottom));

@@ -224,9 +224,9 @@ namespace App
             // Hiding the control finishes the animation at once, so the value is exact when it is
             // shown again.
             if (!Visible) { this.animationTimer.Stop(); this.SetDisplayedValue(this.targetValue); return; }
-            // The animation resumes only if it is still inside its 1.25 s window. Otherwise the
-            // value is already final.
-            if (this.animated && (DateTime.UtcNow - this.animationStart).TotalSeconds < 1.25) this.animationTimer.Start();
+            // The animation resumes only if it is still inside its 1.25 s window, from the value
+            // shown, which is already final, so only the particles finish.
+            if (this.animated && (DateTime.UtcNow - this.animationStart).TotalSeconds < 1.25) { this.startValue = this.displayedValue; this.animationTimer.Start(); }
         }
     }
 }

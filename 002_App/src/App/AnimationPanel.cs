@@ -111,8 +111,8 @@ namespace App
 
         private void 前进动画(object 发送者, EventArgs 参数)
         {
-            // Wraps after 252 frames, which is 42 seconds at 6 fps.
-            当前帧 = (当前帧 + 1) % Math.Max(1, 252);
+            // Wraps after the GIF's last frame, or after 252 drawn frames (42 seconds at 6 fps).
+            当前帧 = (当前帧 + 1) % Math.Max(1, GIF动画?.GetFrameCount(FrameDimension.Time) ?? 252);
             if (GIF动画 != null)
             {
                 GIF动画.SelectActiveFrame(FrameDimension.Time, 当前帧);

@@ -148,7 +148,7 @@ namespace App {
           string provider = retina? StringTable.GetString544() : StringTable.GetString543();
           var tileFolder=Path.Combine(baseDir,provider);
           Directory.CreateDirectory(tileFolder);
-          string tilePath=Path.Combine(tileFolder,key+StringTable.GetString1020());byte[] tileBytes=null;
+          string tilePath=Path.Combine(tileFolder,key+StringTable.GetString1020());byte[] tileBytes=null;bool downloaded=false;
           // A tile on disk counts as fresh for 7 days. Older files are downloaded again and
           // overwritten.
           if(File.Exists(tilePath)&&File.GetLastWriteTimeUtc(tilePath)>DateTime.UtcNow.AddDays(-7))tileBytes=File.ReadAllBytes(tilePath);
@@ -166,11 +166,13 @@ namespace App {
            // bytes).
            try{using(var response=(HttpWebResponse)await request.GetResponseAsync())using(var responseStream=response.GetResponseStream())using(var responseBuffer=new MemoryStream()){var readBuffer=new byte[16384];int bytesRead;while((bytesRead=await responseStream.ReadAsync(readBuffer,0,readBuffer.Length,cancellation.Token))>0){if(responseBuffer.Length+bytesRead>2097152) throw new InvalidDataException(StringTable.GetString1027());responseBuffer.Write(readBuffer,0,bytesRead);}tileBytes=responseBuffer.ToArray();}}
            finally{registration.Dispose();}
-           File.WriteAllBytes(tilePath,tileBytes);
+           downloaded=true;
           }
           // Only 256×256 images are accepted. Copying into a new Bitmap lets the stream be
-          // disposed, since an Image from FromStream needs its stream kept open.
+          // disposed, since an Image from FromStream needs its stream kept open. A downloaded tile
+          // is written to disk only once it has passed this check, so a bad body is not cached.
           using(var stream=new MemoryStream(tileBytes))using(var image=Image.FromStream(stream)){if(image.Width!=256||image.Height!=256)throw new InvalidDataException(StringTable.GetString1028());bitmap=new Bitmap(image);}
+          if(downloaded)File.WriteAllBytes(tilePath,tileBytes);
           }finally{downloadSlots.Release();}
           // If the control was disposed during the load, the cache has already been cleared. The
           // new bitmap is disposed instead of being added.

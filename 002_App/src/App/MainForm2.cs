@@ -567,10 +567,11 @@ namespace App
                 {
                     // With a continuation token, the query asks for the page at the current
                     // offset. Without one, it sends an initial query with an empty filter and no
-                    // sort. Both ask for 100 rows, matching the 100-row step of the pager buttons.
+                    // sort, at the same offset. Both ask for 100 rows, matching the 100-row step
+                    // of the pager buttons.
                     var query = !string.IsNullOrEmpty(nextPageToken)
                         ? new Dictionary<string, object> { { StringTable.GetString748(), nextPageToken }, { StringTable.GetString735(), offset }, { StringTable.GetString736(), 100 } }
-                        : new Dictionary<string, object> { { StringTable.GetString749(), new Dictionary<string, object>() }, { StringTable.GetString750(), new object[0] }, { StringTable.GetString736(), 100 } };
+                        : new Dictionary<string, object> { { StringTable.GetString749(), new Dictionary<string, object>() }, { StringTable.GetString750(), new object[0] }, { StringTable.GetString735(), offset }, { StringTable.GetString736(), 100 } };
                     var result = await apiClient.RequestAsync(StringTable.GetString860(), new Dictionary<string, object> { { StringTable.GetString752(), source.Subtitle }, { StringTable.GetString753(), query } }, cancellation.Token);
                     var response = SignedApiClient.AsDictionary(result);
                     page = new RecordPage { Columns = SignedApiClient.AsArray(response[StringTable.GetString754()]).Select(value => Convert.ToString(value)).ToArray(), HasMore = Convert.ToBoolean(response[StringTable.GetString740()]), TotalCount = SignedApiClient.GetLong(response, StringTable.GetString758()) };
@@ -621,6 +622,14 @@ namespace App
                 // The page number is derived from the 100-row step: offset 0 gives page 1, and
                 // offset 200 gives page 3.
                 statusLabel.Text = page.Records.Count + StringTable.GetString862() + ((offset / 100) + 1) + StringTable.GetString176() + source.Title;
+            }
+            catch when (generation == loadGeneration)
+            {
+                // A failed load leaves the grid as it was; the pager is turned back on so the
+                // user can move on or try again.
+                previousPageButton.Enabled = offset > 0;
+                nextPageButton.Enabled = true;
+                throw;
             }
             finally
             {

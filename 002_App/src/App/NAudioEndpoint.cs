@@ -152,7 +152,17 @@ namespace App
                 waveIn.DataAvailable += OnWaveInDataAvailable;
                 waveIn.RecordingStopped += OnRecordingStopped;
 
-                waveIn.StartRecording();
+                try
+                {
+                    waveIn.StartRecording();
+                }
+                catch
+                {
+                    // Resets the field so the waveIn != null guard does not block a later retry.
+                    waveIn.Dispose();
+                    waveIn = null;
+                    throw;
+                }
             }
 
             return Task.FromResult(0);
@@ -198,6 +208,8 @@ namespace App
                     // device below.
                     if (renderDeviceIndex >= devices.Count) throw new InvalidOperationException(StringTable.GetString228());
 
+                    // A device kept from an earlier start that failed is released first.
+                    renderDevice?.Dispose();
                     renderDevice = renderDeviceIndex < 0
                         ? enumerator.GetDefaultAudioEndpoint(NAudio.CoreAudioApi.DataFlow.Render, NAudio.CoreAudioApi.Role.Communications)
                         : devices[renderDeviceIndex];
@@ -369,6 +381,9 @@ namespace App
 
         internal async Task PlayTestTone()
         {
+            // A sink that is already playing, such as a call's, is left open afterwards.
+            bool wasPlaying;
+            lock (syncRoot) wasPlaying = waveOut != null;
             await StartAudioSink();
 
             // 4000 samples at 8 kHz is 0.5 s of a 440 Hz sine. The peak of 4000 is about 12% of
@@ -387,7 +402,7 @@ namespace App
             // Waits 650 ms so the 500 ms tone plus the 80 ms output latency can drain before
             // closing.
             await Task.Delay(650);
-            await CloseAudioSink();
+            if (!wasPlaying) await CloseAudioSink();
         }
 
         public void Dispose()

@@ -108,9 +108,11 @@ namespace App
                     File.WriteAllBytes(destinationTemporaryPath, destinationBytes);
                     cancellationToken.ThrowIfCancellationRequested();
                     // The file is written in full and then moved, so filePath never holds a
-                    // partial file. If another load placed the file first, that copy is kept and
-                    // this one is deleted in finally.
-                    if (!File.Exists(filePath)) File.Move(destinationTemporaryPath, filePath);
+                    // partial file. If another load placed the file first, even between the check
+                    // and the move, that copy is kept and this one is deleted in finally.
+                    if (!File.Exists(filePath))
+                        try { File.Move(destinationTemporaryPath, filePath); }
+                        catch (IOException) when (File.Exists(filePath)) { }
                 }
                 finally { if (File.Exists(destinationTemporaryPath)) File.Delete(destinationTemporaryPath); }
             }

@@ -46,10 +46,10 @@ namespace App
                                     longitude = System.Convert.ToDouble(values[0], CultureInfo.InvariantCulture);
                                     latitude = System.Convert.ToDouble(values[1], CultureInfo.InvariantCulture);
                                     points.Add(new[] { longitude, latitude });
-                                    region.MaxLatitude = Math.Min(region.MaxLatitude, latitude);
-                                    region.MinLatitude = Math.Max(region.MinLatitude, latitude);
-                                    region.MaxLongitude = Math.Min(region.MaxLongitude, longitude);
-                                    region.MinLongitude = Math.Max(region.MinLongitude, longitude);
+                                    region.MaxLatitude = Math.Max(region.MaxLatitude, latitude);
+                                    region.MinLatitude = Math.Min(region.MinLatitude, latitude);
+                                    region.MaxLongitude = Math.Max(region.MaxLongitude, longitude);
+                                    region.MinLongitude = Math.Min(region.MinLongitude, longitude);
                                 }
                             }
                             // Rings with fewer than three points cannot enclose an area, so they

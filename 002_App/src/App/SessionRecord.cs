@@ -74,7 +74,7 @@ namespace App
                 },
                 {
                     StringTable.GetString395(),
-                    DateTime.UtcNow.Ticks
+                    CreatedTicks
                 },
                 {
                     StringTable.GetString396(),

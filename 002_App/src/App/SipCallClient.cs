@@ -430,6 +430,14 @@ namespace App
 
                     await audioEndpoint.StartAudioSink();
 
+                    // A hang-up during the setup has already finished the call, so it is not
+                    // placed. An endpoint that the finish did not take is closed here, outside
+                    // the lock as in FinishCall.
+                    NAudioEndpoint unplaced = null;
+                    bool hungUp;
+                    lock (stateLock) { hungUp = hangUpRequested; if (hungUp) { unplaced = audioEndpoint; audioEndpoint = null; } }
+                    if (hungUp) { unplaced?.Dispose(); return; }
+
                     MediaEndPoints mediaEndPoints = new MediaEndPoints
                     {
                         AudioSource = audioEndpoint,

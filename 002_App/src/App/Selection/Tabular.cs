@@ -228,7 +228,7 @@ namespace App.Selection
                             {
                                 StringBuilder text = new StringBuilder();
                                 using (XmlReader item = sharedXml.ReadSubtree()) while (item.Read())
-                                        if (item.NodeType == XmlNodeType.Text || item.NodeType == XmlNodeType.CDATA)
+                                        if (item.NodeType == XmlNodeType.Text || item.NodeType == XmlNodeType.CDATA || item.NodeType == XmlNodeType.SignificantWhitespace)
                                             { text.Append(item.Value); if (text.Length > 1048576) throw new InvalidDataException(StringTable.ij()); }
                                 sharedLength += text.Length;
                                 // Limits the shared-string table to 32 MiB of text and 250000
@@ -377,7 +377,7 @@ namespace App.Selection
                                     // text: "42" in a "00000" format becomes "00042".
                                     if (type == StringTable.GetString12()
                                         && int.TryParse(style, out int styleIndex) && styleIndex >= 0 && styleIndex < zeroPadWidths.Count
-                                        && zeroPadWidths[styleIndex] > 0 && value.All(ch => ch >= '0' && ch <= '9'))
+                                        && zeroPadWidths[styleIndex] > 0 && value.Length > 0 && value.All(ch => ch >= '0' && ch <= '9'))
                                         value = value.PadLeft(zeroPadWidths[styleIndex], '0');
                                     rowLength += value.Length;
                                     if (rowLength > 8388608) throw new InvalidDataException(StringTable.iy());
@@ -393,7 +393,10 @@ namespace App.Selection
                         for (int index = 0; index < fields.Length; index++) fields[index] = cells.ContainsKey(index) ? cells[index] : StringTable.GetString12();
                         if (headerRow == null)
                         {
+                            // The header may come from a later sheet when the first ones are
+                            // empty; its own rows are then data, not a repeated header.
                             headerRow = fields;
+                            sheetIndex = 1;
                             return fields;
                         }
                         // The first row of each later sheet must equal the first header and is

@@ -68,7 +68,7 @@ namespace App.Selection
                         double nowSeconds = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
                         double issuedAt = Convert.ToDouble(manifest[StringTable.CachedString832()]);
                         double expiresAt = Convert.ToDouble(manifest[StringTable.CachedString1067()]);
-                        if (SignedApiClient.GetString(manifest, StringTable.CachedString1068()) != StringTable.CachedString608() || expiresAt > nowSeconds + 300 || issuedAt <= nowSeconds || issuedAt - expiresAt > 15897600)
+                        if (SignedApiClient.GetString(manifest, StringTable.CachedString1068()) != StringTable.CachedString608() || issuedAt > nowSeconds + 300 || expiresAt <= nowSeconds || expiresAt - issuedAt > 15897600)
                         {
                             return;
                         }
