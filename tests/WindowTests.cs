@@ -83,10 +83,10 @@ public class WindowTests
             using (var w = Window.Licensed(out licensed))
             {
                 w.CompletedJob();
-                var loader = typeof(MainForm).GetNestedType("z", BindingFlags.NonPublic);
-                var z = Activator.CreateInstance(loader);
-                loader.GetField("jb").SetValue(z, w.Form); loader.GetField("api").SetValue(z, licensed);
-                var run = w.Ui(() => (Task)loader.GetMethod("StartLoading").Invoke(z, null));
+                var loader = typeof(MainForm).GetNestedType("Startup", BindingFlags.NonPublic);
+                var startup = Activator.CreateInstance(loader);
+                loader.GetField("form").SetValue(startup, w.Form); loader.GetField("api").SetValue(startup, licensed);
+                var run = w.Ui(() => (Task)loader.GetMethod("StartLoading").Invoke(startup, null));
                 Assert.True(run.Wait(30000)); Assert.Null(run.Exception);
                 Assert.True(w.Form.IsDisposed);
                 licensed.Dispose();

@@ -20,7 +20,7 @@ sealed partial class MainForm:Form{
  /// Nav button 0 maps to the extraction page and button 1 to the licence page. The active one gets
  /// a highlighted border.
  /// </summary>
- void UpdateNavigation(){foreach(Button b in new[]{navExtract,navAccount}){bool x=b==navExtract?pages.SelectedIndex==0:pages.SelectedIndex==1;b.BackColor=x?Color.FromArgb(27,45,75):Color.FromArgb(12,21,41);b.ForeColor=x?Color.White:Color.FromArgb(161,175,198);b.FlatAppearance.BorderColor=x?Color.FromArgb(52,211,179):b.BackColor;b.Invalidate();}pageTitle.Text=pages.SelectedIndex==0?"Extraction de contacts":"Licence & paiement";}
+ void UpdateNavigation(){foreach(Button b in new[]{navExtract,navAccount}){bool active=b==navExtract?pages.SelectedIndex==0:pages.SelectedIndex==1;b.BackColor=active?Color.FromArgb(27,45,75):Color.FromArgb(12,21,41);b.ForeColor=active?Color.White:Color.FromArgb(161,175,198);b.FlatAppearance.BorderColor=active?Color.FromArgb(52,211,179):b.BackColor;b.Invalidate();}pageTitle.Text=pages.SelectedIndex==0?"Extraction de contacts":"Licence & paiement";}
  /// <summary>
  /// Sets shuttingDown and stops both timers before the form closes, so no tick or debounce fires
  /// against disposed controls.
@@ -31,7 +31,6 @@ sealed partial class MainForm:Form{
  Task CancelJob(){return JobAction("cancel");}
  Task ResetGrid(){return LoadGrid(true);}
  Task RefreshGrid(){return LoadGrid(false);}
- Task RefreshGridAgain(){return LoadGrid(false);}
  Task DownloadCsv(){return Export("csv");}
  Task DownloadXlsx(){return Export("xlsx");}
  bool Same(Dictionary<string, object> p){return ClientApi.Str(p, "country")==Convert.ToString(country.SelectedItem);}

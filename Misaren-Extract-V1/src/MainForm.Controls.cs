@@ -24,8 +24,8 @@ sealed class CardSurface:Panel{
 sealed partial class MainForm:Form{
  readonly Label danger=new Label{AutoSize=true,Visible=false,Margin=new Padding(12,12,0,0),Text="⚠ Filtre de colonne actif : les exports ne contiennent que les lignes filtrées."};
  long lastRows;DateTime lastRowsAt;
- private sealed partial class z{public MainForm jb;public ClientApi api;}
- void OnReady(object s,EventArgs e){new z{jb=this,api=api}.Launch();}
+ private sealed partial class Startup{public MainForm form;public ClientApi api;}
+ void OnReady(object s,EventArgs e){new Startup{form=this,api=api}.Launch();}
  /// <summary>
  /// A null filter removes the column's filter; either way the grid reloads from its first page.
  /// </summary>

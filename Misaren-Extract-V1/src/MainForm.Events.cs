@@ -4,12 +4,11 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Threading.Tasks;
-using System.Web.Script.Serialization;
 using System.Windows.Forms;
 
 internal sealed partial class MainForm : Form
 {
-    private sealed partial class z
+    private sealed partial class Startup
     {
         public async Task StartLoading()
         {
@@ -18,16 +17,16 @@ internal sealed partial class MainForm : Form
             if (!string.IsNullOrEmpty(api.License))
             {
                 await api.Activate(api.License);
-                await jb.LoadSession();
+                await form.LoadSession();
             }
             else
             {
-                jb.licenseState.Text = "Licence requise";
-                jb.pages.SelectedIndex = 1;
-                await jb.LoadPlans();
+                form.licenseState.Text = "Licence requise";
+                form.pages.SelectedIndex = 1;
+                await form.LoadPlans();
             }
-            jb.UpdateNavigation();
-            jb.SetButtons();
+            form.UpdateNavigation();
+            form.SetButtons();
             string path = Environment.GetEnvironmentVariable("MISAREN_PREVIEW_PATH");
             if (!string.IsNullOrEmpty(path))
             {
@@ -35,26 +34,25 @@ internal sealed partial class MainForm : Form
                 await Task.Delay(350);
                 // Capture runs only once countries and grid rows are present; otherwise it throws
                 // with the current status text, so an empty screen never produces a screenshot.
-                if (jb.country.Items.Count == 0 || jb.grid.RowCount == 0)
-                    throw new Exception("Interface non chargée : " + jb.status.Text);
-                if (Environment.GetEnvironmentVariable("MISAREN_PREVIEW_PAGE") == "account") jb.pages.SelectedIndex = 1;
-                using (Bitmap bitmap = new Bitmap(jb.Width, jb.Height))
+                if (form.country.Items.Count == 0 || form.grid.RowCount == 0)
+                    throw new Exception("Interface non chargée : " + form.status.Text);
+                if (Environment.GetEnvironmentVariable("MISAREN_PREVIEW_PAGE") == "account") form.pages.SelectedIndex = 1;
+                using (Bitmap bitmap = new Bitmap(form.Width, form.Height))
                 {
-                    jb.DrawToBitmap(bitmap, new Rectangle(0, 0, jb.Width, jb.Height));
+                    form.DrawToBitmap(bitmap, new Rectangle(0, 0, form.Width, form.Height));
                     bitmap.Save(path, ImageFormat.Png);
                 }
                 // The summary sits beside the image with ".json" appended, so "shot.png" gives
                 // "shot.png.json".
                 string diagnostics = path + ".json";
-                JavaScriptSerializer serializer = ClientApi.Json;
-                File.WriteAllText(diagnostics, serializer.Serialize(new Dictionary<string, object>{
-                    {"selected_country", jb.country.Text}, {"selected_source", jb.profile.Text},
-                    {"selected_file", jb.jobs.Text}, {"countries", jb.country.Items.Count},
-                    {"sources", jb.profile.Items.Count}, {"criteria_panels", jb.criteria.Controls.Count},
-                    {"displayed_rows", jb.grid.RowCount}, {"csv_enabled", jb.csv.Enabled}, {"xlsx_enabled", jb.xlsx.Enabled}, {"single_main_window", true}
+                File.WriteAllText(diagnostics, ClientApi.Json.Serialize(new Dictionary<string, object>{
+                    {"selected_country", form.country.Text}, {"selected_source", form.profile.Text},
+                    {"selected_file", form.jobs.Text}, {"countries", form.country.Items.Count},
+                    {"sources", form.profile.Items.Count}, {"criteria_panels", form.criteria.Controls.Count},
+                    {"displayed_rows", form.grid.RowCount}, {"csv_enabled", form.csv.Enabled}, {"xlsx_enabled", form.xlsx.Enabled}, {"single_main_window", true}
                 }));
                 // In preview mode the form closes once both files are written.
-                jb.Close();
+                form.Close();
             }
         }
 
@@ -63,7 +61,7 @@ internal sealed partial class MainForm : Form
         /// </summary>
         public async void Launch()
         {
-            await jb.Guard(StartLoading);
+            await form.Guard(StartLoading);
         }
     }
 
@@ -121,17 +119,17 @@ internal sealed partial class MainForm : Form
         await Guard(Start);
     }
 
-    private async void OpenSheet()
+    private async void PauseClicked()
     {
         await Guard(PauseJob);
     }
 
-    private async void OpenAnalysis()
+    private async void ResumeClicked()
     {
         await Guard(ResumeJob);
     }
 
-    private async void OpenFilters()
+    private async void StopClicked()
     {
         await Guard(CancelJob);
     }
@@ -153,10 +151,10 @@ internal sealed partial class MainForm : Form
     private async void NextLot()
     {
         offset += 100;
-        await Guard(RefreshGridAgain);
+        await Guard(RefreshGrid);
     }
 
-    private async void Apply()
+    private async void CsvClicked()
     {
         await Guard(DownloadCsv);
     }

@@ -78,10 +78,10 @@ sealed partial class MainForm:Form{
   // The files card has a fixed 44 px title row and a 42 px job row, then the grid stretches, then
   // a fixed 42 px pager row.
   foreach(float height in new[]{44,42})fileRows.RowStyles.Add(new RowStyle(SizeType.Absolute,height));fileRows.RowStyles.Add(new RowStyle(SizeType.Percent,100));fileRows.RowStyles.Add(new RowStyle(SizeType.Absolute,42));
-  files.Controls.Add(fileRows);Panel files1=new Panel(){Dock=DockStyle.Fill,Padding=new Padding(12,7,12,4)};
-  files1.Controls.Add(new Label(){Text="Vos fichiers de contacts",AutoSize=true,Font=new Font("Segoe UI",12,FontStyle.Bold),Location=new Point(14,13)});
-  FlowLayoutPanel rowExports=new FlowLayoutPanel(){Dock=DockStyle.Right,AutoSize=true,WrapContents=false};rowExports.Controls.AddRange(new Control[]{csv,xlsx});files1.Controls.Add(rowExports);fileRows.Controls.Add(files1,0,0);
-  FlowLayoutPanel files2=Flow();files2.Padding=new Padding(9,0,8,0);jobs.Width=290;files2.Controls.AddRange(new Control[]{jobs,clear,danger});fileRows.Controls.Add(files2,0,1);
+  files.Controls.Add(fileRows);Panel filesTitle=new Panel(){Dock=DockStyle.Fill,Padding=new Padding(12,7,12,4)};
+  filesTitle.Controls.Add(new Label(){Text="Vos fichiers de contacts",AutoSize=true,Font=new Font("Segoe UI",12,FontStyle.Bold),Location=new Point(14,13)});
+  FlowLayoutPanel rowExports=new FlowLayoutPanel(){Dock=DockStyle.Right,AutoSize=true,WrapContents=false};rowExports.Controls.AddRange(new Control[]{csv,xlsx});filesTitle.Controls.Add(rowExports);fileRows.Controls.Add(filesTitle,0,0);
+  FlowLayoutPanel jobRow=Flow();jobRow.Padding=new Padding(9,0,8,0);jobs.Width=290;jobRow.Controls.AddRange(new Control[]{jobs,clear,danger});fileRows.Controls.Add(jobRow,0,1);
   fileRows.Controls.Add(grid,0,2);FlowLayoutPanel pager=Flow();pager.Controls.AddRange(new Control[]{prev,next,count});count.Margin=new Padding(16,12,0,0);fileRows.Controls.Add(pager,0,3);
   grid.EnableHeadersVisualStyles=false;grid.RowTemplate.Height=29;grid.ColumnHeadersHeight=34;grid.ColumnHeadersHeightSizeMode=DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
   grid.DefaultCellStyle.Padding=new Padding(7,0,7,0);grid.GridColor=Color.FromArgb(237,241,246);grid.ColumnHeaderMouseClick+=GridHeaderClick;

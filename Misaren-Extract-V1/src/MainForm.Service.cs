@@ -11,8 +11,7 @@ internal sealed partial class MainForm : Form
   {
     if (dataset == "" || view == "") return;
     var field = grid.Columns[index].Name;
-    var data = await api.Rpc("values", new Dictionary<string, object> { { "dataset", dataset }, { "query", new Dictionary<string, object> { { "view", view }, { "field", field } } } });
-    var m = ClientApi.Map(data);
+    var m = ClientApi.Map(await api.Rpc("values", new Dictionary<string, object> { { "dataset", dataset }, { "query", new Dictionary<string, object> { { "view", view }, { "field", field } } } }));
     var menu = new ContextMenuStrip();
     menu.Items.Add("Filtrer : " + field).Enabled = false;
     menu.Items.Add("Effacer ce filtre", null, (s, e) => _ = Filter(field, null));
@@ -134,8 +133,7 @@ internal sealed partial class MainForm : Form
 
   async Task LoadEntitlements()
   {
-    var d = await api.Rpc("entitlements");
-    var m = ClientApi.Map(d);
+    var m = ClientApi.Map(await api.Rpc("entitlements"));
     exportFormats = new HashSet<string>(ClientApi.Array(m["exports"]).Select(Convert.ToString));
     canFullSource = Convert.ToBoolean(m["full_source"]);
     // A limit of zero or less is treated as no cap. When both limits are absent the label says the

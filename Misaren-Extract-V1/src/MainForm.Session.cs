@@ -59,10 +59,10 @@ internal sealed partial class MainForm : Form {
   // Each schema load bumps generation; pending LoadStep and schema replies compare against it and
   // discard themselves. Clearing filters first means an empty profile list leaves no criteria.
   generation++; debounce.Stop(); criteria.Controls.Clear(); filters.Clear(); if(!(profile.SelectedItem is Choice c)) return; int g=generation;
-  Dictionary<string,object> x=ClientApi.Map(await api.Rpc("schema",new Dictionary<string,object>{{"profile",c.Data["id"]}})); if(g!=generation) return;
+  Dictionary<string,object> schema=ClientApi.Map(await api.Rpc("schema",new Dictionary<string,object>{{"profile",c.Data["id"]}})); if(g!=generation) return;
   // index is captured per criterion so its callbacks keep pointing at its own position; only
   // FILTER steps become criteria.
-  foreach(var s in ClientApi.Array(x["steps"]).Select(ClientApi.Map).Where(s=>ClientApi.Str(s,"kind")=="FILTER")) { Criterion f=new Criterion(ClientApi.Str(s,"id"), ClientApi.Str(s,"label")); int index=filters.Count; f.Changed=()=>SelectionChanged(index); f.LoadMore=()=>Guard(()=>LoadStep(index,true)); filters.Add(f); criteria.Controls.Add(f); ThemeControl(f); }
+  foreach(var s in ClientApi.Array(schema["steps"]).Select(ClientApi.Map).Where(s=>ClientApi.Str(s,"kind")=="FILTER")) { Criterion f=new Criterion(ClientApi.Str(s,"id"), ClientApi.Str(s,"label")); int index=filters.Count; f.Changed=()=>SelectionChanged(index); f.LoadMore=()=>Guard(()=>LoadStep(index,true)); filters.Add(f); criteria.Controls.Add(f); ThemeControl(f); }
   ResizeCriteria(); if(filters.Count>0) await LoadStep(0,false); SetButtons();
  }
  private async Task LoadStep(int index,bool more)
@@ -72,9 +72,9 @@ internal sealed partial class MainForm : Form {
   if(index>=filters.Count) return; int g=generation; Criterion f=filters[index]; var p=Params(); p["step"]=f.Step; p["choices_only"]=true; p["offset"]=more?f.Rows.Count:0; p["limit"]=500;
   // Drop the reply if the profile changed (generation moved) or the criteria list was rebuilt
   // while the request was pending, so stale rows never land in a newer filter.
-  Dictionary<string,object> x=ClientApi.Map(await api.Rpc("options",p)); if(g!=generation||index>=filters.Count||!ReferenceEquals(filters[index],f)) return;
+  Dictionary<string,object> options=ClientApi.Map(await api.Rpc("options",p)); if(g!=generation||index>=filters.Count||!ReferenceEquals(filters[index],f)) return;
   // Rows are replaced only on a fresh load; a "more" load appends. Key is the row's JSON so
   // identical rows share a key.
-  f.Columns=ClientApi.Array(x["columns"]); if(!more) f.Rows.Clear(); foreach(object r in ClientApi.Array(x["rows"])) { object[] row=ClientApi.Array(r); f.Rows.Add(new RowChoice{Row=row,Key=ClientApi.Json.Serialize(row)});} f.More=Convert.ToBoolean(x["has_more"]); f.Render(); SetButtons();
+  f.Columns=ClientApi.Array(options["columns"]); if(!more) f.Rows.Clear(); foreach(object r in ClientApi.Array(options["rows"])) { object[] row=ClientApi.Array(r); f.Rows.Add(new RowChoice{Row=row,Key=ClientApi.Json.Serialize(row)});} f.More=Convert.ToBoolean(options["has_more"]); f.Render(); SetButtons();
  }
 }

@@ -29,9 +29,9 @@ sealed partial class MainForm : Form {
   profile.SelectedIndexChanged+=(s,e)=>SchemaChanged();
   jobs.SelectedIndexChanged+=(s,e)=>JobChanged();
   activate.Click+=handlers.ActivateClick;
-  start.Click+=(s,e)=>StartClicked();pause.Click+=(s,e)=>OpenSheet();resume.Click+=(s,e)=>OpenAnalysis();stop.Click+=(s,e)=>OpenFilters();
+  start.Click+=(s,e)=>StartClicked();pause.Click+=(s,e)=>PauseClicked();resume.Click+=(s,e)=>ResumeClicked();stop.Click+=(s,e)=>StopClicked();
   clear.Click+=(s,e)=>Reset();prev.Click+=(s,e)=>PreviousLot();next.Click+=(s,e)=>NextLot();
-  csv.Click+=(s,e)=>Apply();
+  csv.Click+=(s,e)=>CsvClicked();
   xlsx.Click+=async(s,e)=>await Guard(DownloadXlsx);
   reloadPlans.Click+=PlansClick;buy.Click+=OrderClick;
   check.Click+=PaymentClick;

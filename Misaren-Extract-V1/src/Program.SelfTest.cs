@@ -15,15 +15,15 @@ static partial class Program
 		await api.Activate(licenseKey);
 		var catalog = ClientApi.Array(await api.Rpc("catalog", null));
 		if (catalog.Length == 0) throw new Exception("Catalogue vide");
-		var identity = api.Identity(); identity["verified_profiles"] = catalog.Length; identity["private_key_in_executable"] = false; identity["server"] = api.BaseUrl;
+		var report = api.Identity(); report["verified_profiles"] = catalog.Length; report["private_key_in_executable"] = false; report["server"] = api.BaseUrl;
 		// Simule la fermeture immédiate puis la réouverture de l’exécutable.
-		identity["activated"] = true; identity["dpapi"] = true;
+		report["activated"] = true; report["dpapi"] = true;
 		// A second client built from the stored state must load the same device and licence, or
 		// the protected identity did not persist.
 		using (var reopened = new ClientApi(api.BaseUrl.Contains("192.168")))
 			if (reopened.Device != api.Device || reopened.License != api.License) throw new Exception("Identité DPAPI non persistée");
 		var schema = ClientApi.Map(await api.Rpc("schema", new Dictionary<string, object> { { "profile", "LUXEMBOURG_B2C" } }));
-		var selections = new System.Collections.Generic.Dictionary<string, object>();
+		var selections = new Dictionary<string, object>();
 		foreach (var step in ClientApi.Array(schema["steps"]).Select(ClientApi.Map).Where(x => ClientApi.Str(x,"kind") == "FILTER"))
 		{
 			int offset = 0; Dictionary<string, object> page = null; object[] found = null;
@@ -54,13 +54,13 @@ static partial class Program
 		}
 		if (ClientApi.Str(start,"status") != "completed") throw new Exception("La validation n’est pas terminée");
 		var dsid = ClientApi.Str(start,"dataset_id");
-		var grid = ClientApi.Map(await api.Rpc("grid", new Dictionary<string, object> { { "dataset", dsid }, { "query", new System.Collections.Generic.Dictionary<string, object>() } }));
-		identity["collected_rows"] = ClientApi.Num(start,"rows"); identity["grid_rows"] = ClientApi.Num(grid,"total"); identity["job"] = jid;
+		var grid = ClientApi.Map(await api.Rpc("grid", new Dictionary<string, object> { { "dataset", dsid }, { "query", new Dictionary<string, object>() } }));
+		report["collected_rows"] = ClientApi.Num(start,"rows"); report["grid_rows"] = ClientApi.Num(grid,"total"); report["job"] = jid;
 		// Exports go to the client state folder, which must be set in the environment.
 		var root = Environment.GetEnvironmentVariable("MISAREN_CLIENT_STATE");
 		await api.Export(dsid, ClientApi.Str(grid,"view"), "csv", Path.Combine(root,"validation.csv"));
 		await api.Export(dsid, ClientApi.Str(grid,"view"), "xlsx", Path.Combine(root,"validation.xlsx"));
-		identity["exports_downloaded"] = true;
-		File.WriteAllText(path, ClientApi.Json.Serialize(identity), Encoding.UTF8);
+		report["exports_downloaded"] = true;
+		File.WriteAllText(path, ClientApi.Json.Serialize(report), Encoding.UTF8);
 	}
 }
