@@ -13,11 +13,11 @@ internal class KeyCounts {
 
 namespace App {
 	/// <summary>
-	/// Implementers own a disposable resource, so callers should dispose the provider after
-	/// GetKeys.
+	/// Implementers own a disposable resource, so callers should dispose the reader after
+	/// ReadRow.
 	/// </summary>
-	internal interface IKeyProvider : IDisposable {
-		string[] GetKeys();
+	internal interface IRowReader : IDisposable {
+		string[] ReadRow();
 	}
 	internal static class CryptoConstants {
 		/// <summary>
@@ -30,7 +30,7 @@ namespace App {
 		internal const string Sha256HashFirst = "950eb37080b48dc09f29058eaf194b23c17dc1a4a542ab17acffb373b3937ddc";
 		internal const string Sha256HashSecond = "a7f0a6182e49469eff34b518a82f103fe057a3c1667fd77586e183a7f0f6a108";
 	}
-	internal interface IKeySink : IDisposable {
-		void SetKeys(string[] keys);
+	internal interface IRowWriter : IDisposable {
+		void WriteRow(string[] fields);
 	}
 }

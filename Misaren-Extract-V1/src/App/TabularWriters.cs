@@ -22,7 +22,7 @@ namespace App
 
 namespace App.Selection
 {
-    internal sealed class CsvWriter : IKeySink, IDisposable
+    internal sealed class CsvWriter : IRowWriter, IDisposable
     {
         private readonly StreamWriter writer;
         internal CsvWriter(string path)
@@ -33,7 +33,7 @@ namespace App.Selection
                                    new UTF8Encoding(true), 65536);
         }
 
-        public void SetKeys(string[] fields)
+        public void WriteRow(string[] fields)
         {
             CsvReader.WriteFields(writer, fields);
         }
@@ -44,7 +44,7 @@ namespace App.Selection
         }
     }
 
-    internal sealed class XlsxWriter : IKeySink, IDisposable
+    internal sealed class XlsxWriter : IRowWriter, IDisposable
     {
         private const string SpreadsheetNamespace = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
         private readonly ZipArchive archive;
@@ -83,7 +83,7 @@ namespace App.Selection
             sheetWriter.WriteStartElement(StringTable.Jb(), StringTable.JB());
         }
 
-        public void SetKeys(string[] fields)
+        public void WriteRow(string[] fields)
         {
             // 1048576 is the sheet row limit, so a new sheet is started and the header repeated as
             // its first row.
@@ -91,7 +91,7 @@ namespace App.Selection
             {
                 StartSheet();
                 // The recursive call sees rowCount 0, so it does not restart the sheet again.
-                SetKeys(headerRow);
+                WriteRow(headerRow);
             }
 
             sheetWriter.WriteStartElement(StringTable.iT(), StringTable.JB());

@@ -14,7 +14,7 @@ namespace App.Selection
 {
     /// <summary>Streaming CSV reader: yields string[] rows, handles ;,\t delimiters,
     /// UTF-8 with Windows-1252 fallback, and quoted multiline fields.</summary>
-    internal sealed class CsvReader : IKeyProvider, IDisposable
+    internal sealed class CsvReader : IRowReader, IDisposable
     {
         private readonly StreamReader reader;
         private readonly char delimiter;
@@ -41,7 +41,6 @@ namespace App.Selection
             reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read),
                 encoding, true, 65536);
             // Read the head of the file up to the first unquoted newline and let it vote on the delimiter.
-            Dictionary<char, int> votes;
             StringBuilder headText = new StringBuilder();
             {
                 bool inQuotes = false;
@@ -69,10 +68,9 @@ namespace App.Selection
                     if (ch == '"') inQuotes = !inQuotes;
                     else if (!inQuotes && counts.ContainsKey(ch)) { counts[ch] = counts[ch] + 1; }
                 }
-                votes = counts;
                 // On a tie the ordering is stable, so insertion order decides: ';' beats ',' beats
                 // '\t', and a header with no separator at all yields ';'.
-                delimiter = votes.OrderByDescending(pair => pair.Value).First().Key;
+                delimiter = counts.OrderByDescending(pair => pair.Value).First().Key;
                 // The sample consumed characters from the reader, so it is reopened to start row
                 // reading from the first byte again.
                 reader.Dispose();
@@ -82,7 +80,7 @@ namespace App.Selection
         }
 
         /// <summary>Reads one row; handles quoted multiline fields. Returns null at end of data.</summary>
-        public string[] GetKeys()
+        public string[] ReadRow()
         {
             if (endOfData) return null;
             List<string> fields = new List<string>();
@@ -178,7 +176,7 @@ namespace App.Selection
     /// OOXML zip archive. Reads the shared-strings cache for text values and re-pads
     /// digit-only cells whose number format consists of zeros to that format's length.
     /// A header row repeated at the top of a later sheet is skipped.</summary>
-    internal sealed class XlsxReader : IKeyProvider, IDisposable
+    internal sealed class XlsxReader : IRowReader, IDisposable
     {
         private readonly FileStream fileStream;
         private readonly ZipArchive archive;
@@ -307,7 +305,7 @@ namespace App.Selection
             }
         }
 
-        public string[] GetKeys()
+        public string[] ReadRow()
         {
             while (true)
             {
@@ -425,9 +423,9 @@ namespace App.Selection
         }
     }
 
-    internal sealed class NullWriter : IKeySink, IDisposable
+    internal sealed class NullWriter : IRowWriter, IDisposable
     {
-        public void SetKeys(string[] fields) { }
+        public void WriteRow(string[] fields) { }
         public void Dispose() { }
     }
 }
