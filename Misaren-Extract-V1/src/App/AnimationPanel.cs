@@ -15,24 +15,24 @@ namespace App
     /// </summary>
     internal sealed class AnimationPanel : Panel
     {
-        private readonly Timer 帧计时器;
-        private readonly Button 播放按钮;
-        private readonly Button 回头按钮;
-        private Image GIF动画;
-        private Stream 动画资源;
-        private int 当前帧;
-        private readonly Label 状态;
-        private readonly Panel 画布;
+        private readonly Timer frameTimer;
+        private readonly Button playButton;
+        private readonly Button rewindButton;
+        private Image gifAnimation;
+        private Stream animationStream;
+        private int currentFrame;
+        private readonly Label statusLabel;
+        private readonly Panel canvas;
 
         internal AnimationPanel()
         {
             // 1000 / 6 = 166 ms per tick, so about 6 frames per second.
-            帧计时器 = new Timer { Interval = 1000 / 6 };
-            播放按钮 = new IconButton { Text = StringTable.GetString27(), Width = 92, Height = 30 };
-            回头按钮 = new IconButton { Text = StringTable.CachedString678(), Width = 120, Height = 30 };
-            状态 = new Label { AutoSize = true, Text = StringTable.CachedString679() };
-            画布 = new DoubleBufferedPanel { Dock = DockStyle.Fill };
-            var 标题 = new Label
+            frameTimer = new Timer { Interval = 1000 / 6 };
+            playButton = new IconButton { Text = StringTable.GetString27(), Width = 92, Height = 30 };
+            rewindButton = new IconButton { Text = StringTable.CachedString678(), Width = 120, Height = 30 };
+            statusLabel = new Label { AutoSize = true, Text = StringTable.CachedString679() };
+            canvas = new DoubleBufferedPanel { Dock = DockStyle.Fill };
+            var title = new Label
             {
                 Text = StringTable.CachedString680(),
                 AutoSize = false,
@@ -40,104 +40,104 @@ namespace App
                 Height = 30,
                 Font = Theme.CreateFont(11, FontStyle.Bold),
             };
-            var 操作区 = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 37, WrapContents = false };
-            操作区.Controls.AddRange(new Control[] { 播放按钮, 回头按钮, 状态 });
-            状态.Margin = new Padding(10, 9, 0, 0);
-            Controls.Add(画布);
-            Controls.Add(操作区);
-            Controls.Add(标题);
+            var actionBar = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 37, WrapContents = false };
+            actionBar.Controls.AddRange(new Control[] { playButton, rewindButton, statusLabel });
+            statusLabel.Margin = new Padding(10, 9, 0, 0);
+            Controls.Add(canvas);
+            Controls.Add(actionBar);
+            Controls.Add(title);
 
-            动画资源 = Assembly.GetExecutingAssembly().GetManifestResourceStream(StringTable.CachedString681());
-            if (动画资源 != null)
+            animationStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(StringTable.CachedString681());
+            if (animationStream != null)
             {
-                GIF动画 = Image.FromStream(动画资源);
+                gifAnimation = Image.FromStream(animationStream);
             }
 
-            画布.Paint += 绘制当前画面;
-            画布.Resize += (发送者, 参数) => 画布.Invalidate();
-            帧计时器.Tick += 前进动画;
-            播放按钮.Click += 切换播放状态;
-            回头按钮.Click += 回到首帧;
+            canvas.Paint += DrawCurrentFrame;
+            canvas.Resize += (sender, e) => canvas.Invalidate();
+            frameTimer.Tick += AdvanceAnimation;
+            playButton.Click += TogglePlayback;
+            rewindButton.Click += RewindToStart;
             // Resumes only when shown and the play button shows its "playing" caption, so hiding
             // and reshowing a paused banner keeps it paused.
-            VisibleChanged += (发送者, 参数) => 帧计时器.Enabled = Visible && 播放按钮.Text == StringTable.GetString27();
+            VisibleChanged += (sender, e) => frameTimer.Enabled = Visible && playButton.Text == StringTable.GetString27();
             DoubleBuffered = true;
             MinimumSize = new Size(250, 240);
             Padding = new Padding(12);
             // Starts playing at once when the control is created visible.
-            帧计时器.Enabled = Visible;
+            frameTimer.Enabled = Visible;
         }
 
         /// <summary>
         /// The GIF is disposed before its stream, which must stay open as long as the image is
         /// used.
         /// </summary>
-        protected override void Dispose(bool 销毁中)
+        protected override void Dispose(bool disposing)
         {
-            if (销毁中)
+            if (disposing)
             {
-                帧计时器.Dispose();
-                GIF动画?.Dispose();
-                动画资源?.Dispose();
+                frameTimer.Dispose();
+                gifAnimation?.Dispose();
+                animationStream?.Dispose();
             }
-            base.Dispose(销毁中);
+            base.Dispose(disposing);
         }
 
-        private void 绘制当前画面(object 发送者, PaintEventArgs 参数)
+        private void DrawCurrentFrame(object sender, PaintEventArgs e)
         {
-            参数.Graphics.Clear(Theme.DeepNavy);
+            e.Graphics.Clear(Theme.DeepNavy);
             // A minimised or collapsed canvas has no area to draw into.
-            if (画布.Width < 1 || 画布.Height < 1)
+            if (canvas.Width < 1 || canvas.Height < 1)
             {
                 return;
             }
 
             // Fits an 800x440 frame while keeping its aspect. A 400x440 canvas gives scale 0.5, a
             // 400x220 area, centred at y = 110.
-            float 缩放 = Math.Min(画布.Width / 800f, 画布.Height / 440f);
-            var 区域 = new Rectangle(
-                (画布.Width - (int)(800 * 缩放)) / 2,
-                (画布.Height - (int)(440 * 缩放)) / 2,
-                (int)(800 * 缩放),
-                (int)(440 * 缩放));
-            if (GIF动画 != null)
+            float scale = Math.Min(canvas.Width / 800f, canvas.Height / 440f);
+            var area = new Rectangle(
+                (canvas.Width - (int)(800 * scale)) / 2,
+                (canvas.Height - (int)(440 * scale)) / 2,
+                (int)(800 * scale),
+                (int)(440 * scale));
+            if (gifAnimation != null)
             {
-                参数.Graphics.DrawImage(GIF动画, 区域);
+                e.Graphics.DrawImage(gifAnimation, area);
                 return;
             }
 
-            BannerPainter.DrawFrame(参数.Graphics, 区域, 当前帧);
+            BannerPainter.DrawFrame(e.Graphics, area, currentFrame);
         }
 
-        private void 前进动画(object 发送者, EventArgs 参数)
+        private void AdvanceAnimation(object sender, EventArgs e)
         {
             // Wraps after the GIF's last frame, or after 252 drawn frames (42 seconds at 6 fps).
-            当前帧 = (当前帧 + 1) % Math.Max(1, GIF动画?.GetFrameCount(FrameDimension.Time) ?? 252);
-            if (GIF动画 != null)
+            currentFrame = (currentFrame + 1) % Math.Max(1, gifAnimation?.GetFrameCount(FrameDimension.Time) ?? BannerPainter.FrameCount);
+            if (gifAnimation != null)
             {
-                GIF动画.SelectActiveFrame(FrameDimension.Time, 当前帧);
+                gifAnimation.SelectActiveFrame(FrameDimension.Time, currentFrame);
             }
             // Frame / 6 is the elapsed time in whole seconds at 6 fps.
-            状态.Text = StringTable.CachedString682() + (当前帧 / 6).ToString(StringTable.CachedString683()) + StringTable.CachedString684();
-            画布.Invalidate();
+            statusLabel.Text = StringTable.CachedString682() + (currentFrame / 6).ToString(StringTable.CachedString683()) + StringTable.CachedString684();
+            canvas.Invalidate();
         }
 
-        private void 切换播放状态(object 发送者, EventArgs 参数)
+        private void TogglePlayback(object sender, EventArgs e)
         {
             // The button caption follows the timer state and is what VisibleChanged checks.
-            帧计时器.Enabled = !帧计时器.Enabled;
-            播放按钮.Text = 帧计时器.Enabled ? StringTable.GetString27() : StringTable.CachedString685();
+            frameTimer.Enabled = !frameTimer.Enabled;
+            playButton.Text = frameTimer.Enabled ? StringTable.GetString27() : StringTable.CachedString685();
         }
 
-        private void 回到首帧(object 发送者, EventArgs 参数)
+        private void RewindToStart(object sender, EventArgs e)
         {
-            当前帧 = 0;
-            if (GIF动画 != null)
+            currentFrame = 0;
+            if (gifAnimation != null)
             {
-                GIF动画.SelectActiveFrame(FrameDimension.Time, 0);
+                gifAnimation.SelectActiveFrame(FrameDimension.Time, 0);
             }
-            状态.Text = StringTable.CachedString679();
-            画布.Invalidate();
+            statusLabel.Text = StringTable.CachedString679();
+            canvas.Invalidate();
         }
     }
 }

@@ -357,7 +357,10 @@ namespace App
             Resources.StringTable.GetString677()
         };
 
-        internal const int LightAlpha = 252;
+        /// <summary>
+        /// Seven pages of 36 frames make one whole cycle of the drawn banner.
+        /// </summary>
+        internal const int FrameCount = 252;
         /// <summary>
         /// This equals the number of pages minus one, to agree with the 7 used in DrawFrame.
         /// </summary>
@@ -385,7 +388,7 @@ namespace App
             // reused for the boxes, so a change here changes every page.
             Color background = Color.FromArgb(11, 20, 39);
             Color surface = Color.FromArgb(20, 36, 61);
-            Color light = Color.FromArgb(236, 242, LightAlpha);
+            Color light = Color.FromArgb(236, 242, 252);
             Color muted = Color.FromArgb(155, 175, 202);
             Color accent = Color.FromArgb(37, 99, 235);
             Color highlight = Color.FromArgb(22, 200, 190);

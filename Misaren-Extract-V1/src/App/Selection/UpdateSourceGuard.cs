@@ -74,8 +74,8 @@ namespace App.Selection
                         }
                         // Every entry must look like a hash and there must be 1 to 6 of them.
                         // Otherwise the current pins stay.
-                        string[] pins = Enumerable.ToArray(Enumerable.Select<object, string>(SignedApiClient.AsArray(manifest[StringTable.CachedString1069()]), Convert.ToString));
-                        if (pins.Length < 1 || pins.Length > 6 || pins.Any(清单项 => !Regex.IsMatch(清单项, StringTable.CachedString699())))
+                        string[] pins = SignedApiClient.AsArray(manifest[StringTable.CachedString1069()]).Select(Convert.ToString).ToArray();
+                        if (pins.Length < 1 || pins.Length > 6 || pins.Any(pin => !Regex.IsMatch(pin, StringTable.CachedString699())))
                         {
                             return;
                         }

@@ -13,14 +13,14 @@ namespace App.Selection
         /// </summary>
         internal static string GetAssemblyHash()
         {
-            if (自替换程序路径 == null)
+            if (assemblyHash == null)
             {
-                自替换程序路径 = ManifestVerifier.ComputeFileSha256(Assembly.GetExecutingAssembly().Location);
+                assemblyHash = ManifestVerifier.ComputeFileSha256(Assembly.GetExecutingAssembly().Location);
             }
-            return 自替换程序路径;
+            return assemblyHash;
         }
 
-        private static string 自替换程序路径;
+        private static string assemblyHash;
 
         /// <summary>
         /// Reports the running version and the hash of the running file.
