@@ -24,15 +24,15 @@ namespace App
             {
                 return settings;
             }
-            settings.UserName = SignedApiClient.GetString(values, StringTable.GetString373());
+            settings.Server = SignedApiClient.GetString(values, StringTable.GetString373());
             settings.AuthName = SignedApiClient.GetString(values, StringTable.GetString374());
             settings.DisplayName = SignedApiClient.GetString(values, StringTable.GetString375());
-            settings.Comment = SignedApiClient.GetString(values, StringTable.GetString376());
+            settings.Password = SignedApiClient.GetString(values, StringTable.GetString376());
             settings.Domain = SignedApiClient.GetString(values, StringTable.GetString377());
             settings.Transport = SignedApiClient.GetString(values, StringTable.GetString378());
-            settings.Proxy = SignedApiClient.GetString(values, StringTable.GetString379());
-            settings.Registrar = SignedApiClient.GetString(values, StringTable.GetString380());
-            settings.Outbound = SignedApiClient.GetString(values, StringTable.GetString381());
+            settings.DialRule = SignedApiClient.GetString(values, StringTable.GetString379());
+            settings.InputDevice = SignedApiClient.GetString(values, StringTable.GetString380());
+            settings.OutputDevice = SignedApiClient.GetString(values, StringTable.GetString381());
             // The cast truncates to int; an out-of-range stored value is only caught later by
             // Validate on save.
             settings.Port = (int)SignedApiClient.GetLong(values, StringTable.GetString382());
@@ -49,31 +49,31 @@ namespace App
             Validate();
             string path = Path.Combine(directory, StringTable.GetString372());
             Dictionary<string, object> values = new Dictionary<string, object>();
-            values.Add(StringTable.GetString373(), UserName);
+            values.Add(StringTable.GetString373(), Server);
             values.Add(StringTable.GetString374(), AuthName);
             values.Add(StringTable.GetString375(), DisplayName);
-            values.Add(StringTable.GetString376(), Comment);
+            values.Add(StringTable.GetString376(), Password);
             values.Add(StringTable.GetString377(), Domain);
             values.Add(StringTable.GetString378(), Transport);
-            values.Add(StringTable.GetString379(), Proxy);
+            values.Add(StringTable.GetString379(), DialRule);
             values.Add(StringTable.GetString382(), Port);
             values.Add(StringTable.GetString383(), AutoRegister);
             values.Add(StringTable.GetString384(), Enabled);
-            values.Add(StringTable.GetString380(), Registrar);
-            values.Add(StringTable.GetString381(), Outbound);
+            values.Add(StringTable.GetString380(), InputDevice);
+            values.Add(StringTable.GetString381(), OutputDevice);
             ProtectedFile.SaveProtected(path, values);
         }
 
         /// <summary>
-        /// Updates only the proxy and the two flags, keeping every other stored value, so it can
+        /// Updates only the dial rule and the two flags, keeping every other stored value, so it can
         /// run without the full account being valid.
         /// </summary>
         internal void SaveRegistration(string directory)
         {
-            D.A(StringTable.GetString354(), Proxy, AutoRegister, Enabled);
+            CallTarget.ResolveDestination(StringTable.GetString354(), DialRule, AutoRegister, Enabled);
             string path = Path.Combine(directory, StringTable.GetString372());
             Dictionary<string, object> values = ProtectedFile.LoadProtected(path);
-            values[StringTable.GetString379()] = Proxy;
+            values[StringTable.GetString379()] = DialRule;
             values[StringTable.GetString383()] = AutoRegister;
             values[StringTable.GetString384()] = Enabled;
             // Fills port and transport only when absent, so an existing choice is never
@@ -85,18 +85,18 @@ namespace App
 
         /// <summary>
         /// Trims the text fields in place, then throws InvalidDataException on the first rule
-        /// broken; the limits are user and domain up to 253 chars, auth and display name up to 120,
-        /// comment up to 512 with no line breaks, port 1 to 65535.
+        /// broken; the limits are server and domain up to 253 chars, auth and display name up to 120,
+        /// password up to 512 with no line breaks, port 1 to 65535.
         /// </summary>
         internal void Validate()
         {
-            UserName = UserName.Trim();
+            Server = Server.Trim();
             AuthName = AuthName.Trim();
             Domain = Domain.Trim();
             DisplayName = DisplayName.Trim();
-            // The user name must be non-empty; only letters, digits and the listed extra
+            // The server name must be non-empty; only letters, digits and the listed extra
             // characters pass.
-            if (UserName.Length == 0 || UserName.Length > 253 || UserName.Any(delegate(char c)
+            if (Server.Length == 0 || Server.Length > 253 || Server.Any(delegate(char c)
             {
                 return !char.IsLetterOrDigit(c) && StringTable.GetString390().IndexOf(c) < 0;
             }))
@@ -110,8 +110,8 @@ namespace App
             {
                 throw new InvalidDataException(StringTable.GetString386());
             }
-            // Display name and comment may be empty, unlike user and auth name.
-            if (DisplayName.Length > 120 || DisplayName.Any(char.IsControl) || Comment.Length > 512 || Comment.Any(delegate(char c)
+            // Display name and password may be empty, unlike server and auth name.
+            if (DisplayName.Length > 120 || DisplayName.Any(char.IsControl) || Password.Length > 512 || Password.Any(delegate(char c)
             {
                 return c == '\r' || c == '\n';
             }))
@@ -129,7 +129,7 @@ namespace App
             {
                 throw new InvalidDataException(StringTable.GetString388());
             }
-            // An empty domain is allowed; ServerHost then falls back to the user name.
+            // An empty domain is allowed; ServerHost then falls back to the server.
             if (Domain.Length > 253 || Domain.Any(delegate(char c)
             {
                 return !char.IsLetterOrDigit(c) && StringTable.GetString390().IndexOf(c) < 0;
@@ -137,32 +137,32 @@ namespace App
             {
                 throw new InvalidDataException(StringTable.GetString389());
             }
-            D.A(StringTable.GetString354(), Proxy);
+            CallTarget.ValidateRule(StringTable.GetString354(), DialRule);
         }
 
-        internal string UserName = StringTable.GetString12();
+        internal string Server = StringTable.GetString12();
 
         internal string AuthName = StringTable.GetString12();
 
         internal string DisplayName = StringTable.GetString12();
 
-        internal string Comment = StringTable.GetString12();
+        internal string Password = StringTable.GetString12();
 
         internal string Domain = StringTable.GetString12();
 
         internal string Transport = StringTable.GetString261();
 
-        internal string Proxy = StringTable.GetString12();
+        internal string DialRule = StringTable.GetString12();
 
-        internal string Registrar = StringTable.GetString12();
+        internal string InputDevice = StringTable.GetString12();
 
-        internal string Outbound = StringTable.GetString12();
+        internal string OutputDevice = StringTable.GetString12();
 
         internal int Port = 5060;
 
-        internal string Identity()
+        internal string ServerAddress()
         {
-            return UserName + StringTable.GetString20() + Port;
+            return Server + StringTable.GetString20() + Port;
         }
 
         internal string ServerHost()
@@ -171,7 +171,7 @@ namespace App
             {
                 return Domain;
             }
-            return UserName;
+            return Server;
         }
 
         internal string DisplayText()

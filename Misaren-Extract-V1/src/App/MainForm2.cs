@@ -35,12 +35,12 @@ namespace App
         private readonly Timer saveTimer;
         private bool loadingSettings;
         private readonly CheckBox muteCheckBox;
-        private readonly TextBox userNameTextBox;
+        private readonly TextBox serverTextBox;
         private readonly TextBox authNameTextBox;
         private readonly TextBox displayNameTextBox;
         private readonly TextBox passwordTextBox;
         private readonly TextBox domainTextBox;
-        private readonly TextBox proxyTextBox;
+        private readonly TextBox dialRuleTextBox;
         private readonly NumericUpDown portUpDown;
         private readonly ComboBox transportComboBox;
         private readonly ComboBox inputDeviceComboBox;
@@ -99,12 +99,12 @@ namespace App
             dialPreviewLabel = new Label { Width = 245, Height = 42, Tag = StringTable.GetString73() };
             saveTimer = new Timer { Interval = 350 };
             muteCheckBox = new CheckBox { Text = StringTable.GetString246(), AutoSize = true };
-            userNameTextBox = CreateTextBox();
+            serverTextBox = CreateTextBox();
             authNameTextBox = CreateTextBox();
             displayNameTextBox = CreateTextBox();
             passwordTextBox = CreateTextBox();
             domainTextBox = CreateTextBox();
-            proxyTextBox = CreateTextBox();
+            dialRuleTextBox = CreateTextBox();
             portUpDown = new NumericUpDown { Minimum = 1, Maximum = 65535, Value = 5060, Width = 230 };
             transportComboBox = CreateComboBox();
             inputDeviceComboBox = CreateComboBox();
@@ -153,8 +153,8 @@ namespace App
             sidePanel.Controls.Add(new Label { Text = StringTable.GetString253(), Tag = StringTable.GetString236(), Font = Theme.CreateFont(11f, FontStyle.Bold), AutoSize = true, Margin = new Padding(4, 4, 4, 14) });
             sidePanel.Controls.Add(callInfoLabel);
             sidePanel.Controls.Add(new Label { Text = StringTable.GetString254(), AutoSize = true, Margin = new Padding(4, 4, 4, 2) });
-            proxyTextBox.Width = 245;
-            sidePanel.Controls.Add(proxyTextBox);
+            dialRuleTextBox.Width = 245;
+            sidePanel.Controls.Add(dialRuleTextBox);
             var togglePanel = new FlowLayoutPanel { Width = 250, Height = 40, WrapContents = false, Margin = new Padding(0) };
             togglePanel.Controls.Add(autoRegisterToggle);
             togglePanel.Controls.Add(enabledToggle);
@@ -213,14 +213,14 @@ namespace App
             this.SetInteractive(client.IsNewClient);
             callInfoLabel.Text = StringTable.GetString257();
 
-            proxyTextBox.TextChanged += this.OnProxyTextChanged;
+            dialRuleTextBox.TextChanged += this.OnDialRuleTextChanged;
             autoRegisterToggle.CheckedChanged += this.OnAutoRegisterChanged;
             enabledToggle.CheckedChanged += this.OnEnabledChanged;
             dialTextBox.TextChanged += this.OnDialTextChanged;
             // This is the debounced save. Each edit restarts the 350 ms timer, so only the last
             // change in a burst is written. A failed write is shown in the status bar and does not
             // throw.
-            saveTimer.Tick += (sender, e) => { saveTimer.Stop(); try { var settings = new AccountSettings { Proxy = proxyTextBox.Text, AutoRegister = autoRegisterToggle.Checked, Enabled = enabledToggle.Checked }; settings.SaveRegistration(client.GetStateDirectory()); } catch (Exception ex) { statusLabel.Text = ex.Message; } };
+            saveTimer.Tick += (sender, e) => { saveTimer.Stop(); try { var settings = new AccountSettings { DialRule = dialRuleTextBox.Text, AutoRegister = autoRegisterToggle.Checked, Enabled = enabledToggle.Checked }; settings.SaveRegistration(client.GetStateDirectory()); } catch (Exception ex) { statusLabel.Text = ex.Message; } };
             callButton.Click += this.OnCallClick;
             hangUpButton.Click += this.OnHangUpClick;
             muteCheckBox.CheckedChanged += this.OnMuteChanged;
@@ -240,7 +240,7 @@ namespace App
             // timer is flushed before shutdown, and errors are ignored because the form is going
             // away. The cancellation token is triggered before the call client is disposed, so
             // awaiting requests end with OperationCanceledException.
-            FormClosing += (sender, e) => { if (closing) return; closing = true; sessionActive = false; if (saveTimer.Enabled) { saveTimer.Stop(); try { var settings = new AccountSettings { Proxy = proxyTextBox.Text, AutoRegister = autoRegisterToggle.Checked, Enabled = enabledToggle.Checked }; settings.SaveRegistration(client.GetStateDirectory()); } catch (Exception) { } } cancellation.Cancel(); callClient.Dispose(); if (audioEndpoint != null) audioEndpoint.Dispose(); };
+            FormClosing += (sender, e) => { if (closing) return; closing = true; sessionActive = false; if (saveTimer.Enabled) { saveTimer.Stop(); try { var settings = new AccountSettings { DialRule = dialRuleTextBox.Text, AutoRegister = autoRegisterToggle.Checked, Enabled = enabledToggle.Checked }; settings.SaveRegistration(client.GetStateDirectory()); } catch (Exception) { } } cancellation.Cancel(); callClient.Dispose(); if (audioEndpoint != null) audioEndpoint.Dispose(); };
             // Handlers registered on the longer-lived services are removed so they no longer call
             // into a disposed form.
             FormClosed += (sender, e) => { exportService.RemoveChanged(this.OnExportsChanged); sessionDatabase.RemoveChanged(recordListView.RequestRefresh); clockTimer.Dispose(); saveTimer.Dispose(); if (itemReader != null) itemReader.Dispose(); sessionDatabase.Dispose(); if (logo.Image != null) logo.Image.Dispose(); };
@@ -292,7 +292,7 @@ namespace App
             var layout = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, FlowDirection = FlowDirection.TopDown, WrapContents = false, Padding = new Padding(20) };
             transportComboBox.Items.AddRange(new object[] { StringTable.GetString261(), StringTable.GetString262(), StringTable.GetString263() }); transportComboBox.SelectedIndex = 0;
             var fields = new Dictionary<string, Control> {
-                { StringTable.GetString264(), userNameTextBox }, { StringTable.GetString265(), portUpDown }, { StringTable.GetString266(), transportComboBox }, { StringTable.GetString267(), authNameTextBox }, { StringTable.GetString268(), displayNameTextBox }, { StringTable.GetString269(), passwordTextBox }, { StringTable.GetString270(), domainTextBox }, { StringTable.GetString271(), inputDeviceComboBox }, { StringTable.GetString272(), outputDeviceComboBox }
+                { StringTable.GetString264(), serverTextBox }, { StringTable.GetString265(), portUpDown }, { StringTable.GetString266(), transportComboBox }, { StringTable.GetString267(), authNameTextBox }, { StringTable.GetString268(), displayNameTextBox }, { StringTable.GetString269(), passwordTextBox }, { StringTable.GetString270(), domainTextBox }, { StringTable.GetString271(), inputDeviceComboBox }, { StringTable.GetString272(), outputDeviceComboBox }
             };
             foreach (var field in fields)
             {
@@ -353,10 +353,10 @@ namespace App
             // save of half-loaded settings.
             loadingSettings = true;
             var settings = AccountSettings.Load(apiClient.GetStateDirectory());
-            userNameTextBox.Text = settings.UserName; portUpDown.Value = settings.Port; authNameTextBox.Text = settings.AuthName; displayNameTextBox.Text = settings.DisplayName; passwordTextBox.Text = settings.Comment; domainTextBox.Text = settings.Domain; proxyTextBox.Text = settings.Proxy;
+            serverTextBox.Text = settings.Server; portUpDown.Value = settings.Port; authNameTextBox.Text = settings.AuthName; displayNameTextBox.Text = settings.DisplayName; passwordTextBox.Text = settings.Password; domainTextBox.Text = settings.Domain; dialRuleTextBox.Text = settings.DialRule;
             autoRegisterToggle.Checked = settings.AutoRegister; enabledToggle.Checked = settings.Enabled; transportComboBox.SelectedItem = settings.Transport;
-            FillDeviceCombo(inputDeviceComboBox, NAudioEndpoint.GetWaveInDeviceNames(), settings.Registrar);
-            FillDeviceCombo(outputDeviceComboBox, NAudioEndpoint.GetRenderDeviceNames(), settings.Outbound);
+            FillDeviceCombo(inputDeviceComboBox, NAudioEndpoint.GetWaveInDeviceNames(), settings.InputDevice);
+            FillDeviceCombo(outputDeviceComboBox, NAudioEndpoint.GetRenderDeviceNames(), settings.OutputDevice);
             loadingSettings = false;
             UpdateDialPreview();
         }
@@ -375,7 +375,7 @@ namespace App
         /// A selected index of 0 or less, meaning the default entry or nothing selected, is stored
         /// as the empty device name.
         /// </summary>
-        private AccountSettings ReadSettings() => new AccountSettings { UserName = userNameTextBox.Text, Port = (int)portUpDown.Value, AuthName = authNameTextBox.Text, DisplayName = displayNameTextBox.Text, Comment = passwordTextBox.Text, Domain = domainTextBox.Text, Proxy = proxyTextBox.Text, AutoRegister = autoRegisterToggle.Checked, Enabled = enabledToggle.Checked, Transport = Convert.ToString(transportComboBox.SelectedItem), Registrar = inputDeviceComboBox.SelectedIndex <= 0 ? StringTable.GetString12() : Convert.ToString(inputDeviceComboBox.SelectedItem), Outbound = outputDeviceComboBox.SelectedIndex <= 0 ? StringTable.GetString12() : Convert.ToString(outputDeviceComboBox.SelectedItem) };
+        private AccountSettings ReadSettings() => new AccountSettings { Server = serverTextBox.Text, Port = (int)portUpDown.Value, AuthName = authNameTextBox.Text, DisplayName = displayNameTextBox.Text, Password = passwordTextBox.Text, Domain = domainTextBox.Text, DialRule = dialRuleTextBox.Text, AutoRegister = autoRegisterToggle.Checked, Enabled = enabledToggle.Checked, Transport = Convert.ToString(transportComboBox.SelectedItem), InputDevice = inputDeviceComboBox.SelectedIndex <= 0 ? StringTable.GetString12() : Convert.ToString(inputDeviceComboBox.SelectedItem), OutputDevice = outputDeviceComboBox.SelectedIndex <= 0 ? StringTable.GetString12() : Convert.ToString(outputDeviceComboBox.SelectedItem) };
         /// <summary>
         /// The preview updates on every change, but saving only restarts the debounce timer.
         /// Restarting the timer postpones the pending save instead of adding another.
@@ -385,7 +385,7 @@ namespace App
         /// A formatting error is shown in the preview label instead of propagating out of a
         /// TextChanged handler.
         /// </summary>
-        private void UpdateDialPreview() { try { dialPreviewLabel.Text = string.IsNullOrWhiteSpace(dialTextBox.Text) ? StringTable.GetString282() : StringTable.GetString281() + CallRequest.FormatDialTarget(dialTextBox.Text, proxyTextBox.Text, autoRegisterToggle.Checked, enabledToggle.Checked); } catch (Exception ex) { dialPreviewLabel.Text = ex.Message; } }
+        private void UpdateDialPreview() { try { dialPreviewLabel.Text = string.IsNullOrWhiteSpace(dialTextBox.Text) ? StringTable.GetString282() : StringTable.GetString281() + CallRequest.FormatDialTarget(dialTextBox.Text, dialRuleTextBox.Text, autoRegisterToggle.Checked, enabledToggle.Checked); } catch (Exception ex) { dialPreviewLabel.Text = ex.Message; } }
 
         private async Task RunAudioTestAsync(bool withLevels)
         {
@@ -484,7 +484,7 @@ namespace App
         private void UpdateCallInfo()
         {
             if (currentRecord == null) return;
-            callInfoLabel.Text = currentRecord.CallId + StringTable.GetString284() + currentRecord.Callee + StringTable.GetString176() + currentRecord.Direction + StringTable.GetString284() + RecordListView.FormatDuration(currentRecord);
+            callInfoLabel.Text = currentRecord.CallId + StringTable.GetString284() + currentRecord.Callee + StringTable.GetString176() + currentRecord.CallState + StringTable.GetString284() + RecordListView.FormatDuration(currentRecord);
             // While a call is in progress the end time is forced to 0, so the duration is shown as
             // still running.
             if (callClient.IsInCall()) currentRecord.EndTicks = 0;
@@ -652,7 +652,7 @@ namespace App
             }
         }
 
-        private void OnProxyTextChanged(object sender, EventArgs e) => ScheduleSave();
+        private void OnDialRuleTextChanged(object sender, EventArgs e) => ScheduleSave();
         private void OnAutoRegisterChanged(object sender, EventArgs e) => ScheduleSave();
         private void OnEnabledChanged(object sender, EventArgs e) => ScheduleSave();
         private void OnDialTextChanged(object sender, EventArgs e) => UpdateDialPreview();

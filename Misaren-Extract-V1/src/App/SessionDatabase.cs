@@ -34,37 +34,33 @@ namespace App
         /// Lock-free add and remove of the change handler through a compare-and-swap retry loop, so
         /// concurrent subscribers are not lost.
         /// </summary>
-        [System.Runtime.CompilerServices.SpecialName]
         internal void AddChanged(Action handler)
         {
-            Action action = changed;
+            Action current = changed;
             while (true)
             {
-                Action action2 = action;
-                Action value = (Action)Delegate.Combine(action2, handler);
-                Action action3 = Interlocked.CompareExchange(ref changed, value, action2);
-                if ((object)action3 == action2)
+                Action expected = current;
+                Action combined = (Action)Delegate.Combine(expected, handler);
+                current = Interlocked.CompareExchange(ref changed, combined, expected);
+                if ((object)current == expected)
                 {
                     break;
                 }
-                action = action3;
             }
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
         internal void RemoveChanged(Action handler)
         {
-            Action action = changed;
+            Action current = changed;
             while (true)
             {
-                Action action2 = action;
-                Action value = (Action)Delegate.Remove(action2, handler);
-                Action action3 = Interlocked.CompareExchange(ref changed, value, action2);
-                if ((object)action3 == action2)
+                Action expected = current;
+                Action reduced = (Action)Delegate.Remove(expected, handler);
+                current = Interlocked.CompareExchange(ref changed, reduced, expected);
+                if ((object)current == expected)
                 {
                     break;
                 }
-                action = action3;
             }
         }
 
@@ -81,16 +77,16 @@ namespace App
             }
             else
             {
-                byte[] array = new byte[32];
+                byte[] key = new byte[32];
                 using (RandomNumberGenerator randomNumberGenerator = RandomNumberGenerator.Create())
                 {
-                    randomNumberGenerator.GetBytes(array);
+                    randomNumberGenerator.GetBytes(key);
                 }
                 keyValues = new Dictionary<string, object>
                 {
                     {
                         StringTable.GetString150(),
-                        Convert.ToBase64String(array)
+                        Convert.ToBase64String(key)
                     }
                 };
                 ProtectedFile.SaveProtected(keyPath, keyValues);
@@ -144,7 +140,7 @@ namespace App
                     // The end is set to the start, giving a zero duration, since the real end time
                     // is unknown.
                     record.EndTicks = Math.Max(record.StartTicks, record.CreatedTicks);
-                    record.Direction = StringTable.GetString415();
+                    record.CallState = StringTable.GetString415();
                     record.Note = StringTable.GetString416();
                     collection.Upsert(record.ToBsonDocument());
                 }
@@ -232,7 +228,7 @@ namespace App
             lock (syncRoot)
             {
                 BsonDocument document = database.GetCollection(StringTable.GetString414()).FindById(id);
-                if (!(document == null))
+                if (document != null)
                 {
                     return SessionRecord.FromBsonDocument(document);
                 }

@@ -14,11 +14,10 @@ namespace App
     {
         internal long StartTicks;
         internal long EndTicks;
-        internal int RetryCount;
-        internal long Generation;
-        internal long Revision;
+        internal int StatusCode;
+        internal long SamplesSent;
+        internal long FramesReceived;
 
-        [System.Runtime.CompilerServices.SpecialName]
         internal double DurationSeconds()
         {
             // Without a start there is no duration. An open session (EndTicks 0) counts up to now;
@@ -102,7 +101,7 @@ namespace App
                 },
                 {
                     StringTable.GetString288(),
-                    Direction
+                    CallState
                 },
                 {
                     StringTable.GetString401(),
@@ -110,19 +109,19 @@ namespace App
                 },
                 {
                     StringTable.GetString402(),
-                    Route
+                    AuthName
                 },
                 {
                     StringTable.GetString373(),
-                    Tag
+                    ServerAddress
                 },
                 {
                     StringTable.GetString378(),
-                    Remote
+                    Transport
                 },
                 {
                     StringTable.GetString403(),
-                    Local
+                    Codecs
                 },
                 {
                     StringTable.GetString310(),
@@ -146,15 +145,15 @@ namespace App
                 },
                 {
                     StringTable.GetString407(),
-                    RetryCount
+                    StatusCode
                 },
                 {
                     StringTable.GetString408(),
-                    Generation
+                    SamplesSent
                 },
                 {
                     StringTable.GetString409(),
-                    Revision
+                    FramesReceived
                 },
                 {
                     StringTable.GetString410(),
@@ -179,19 +178,19 @@ namespace App
             record.Status = document[StringTable.GetString399()].AsString;
             record.Caller = document[StringTable.GetString305()].AsString;
             record.Callee = document[StringTable.GetString400()].AsString;
-            record.Direction = document[StringTable.GetString288()].AsString;
+            record.CallState = document[StringTable.GetString288()].AsString;
             record.Note = document[StringTable.GetString401()].AsString;
-            record.Route = document[StringTable.GetString402()].AsString;
-            record.Tag = document[StringTable.GetString373()].AsString;
-            record.Remote = document[StringTable.GetString378()].AsString;
-            record.Local = document[StringTable.GetString403()].AsString;
+            record.AuthName = document[StringTable.GetString402()].AsString;
+            record.ServerAddress = document[StringTable.GetString373()].AsString;
+            record.Transport = document[StringTable.GetString378()].AsString;
+            record.Codecs = document[StringTable.GetString403()].AsString;
             record.Target = document[StringTable.GetString310()].AsString;
             record.Summary = document[StringTable.GetString404()].AsString;
             record.Detail = document[StringTable.GetString405()].AsString;
             record.CallId = document[StringTable.GetString406()].AsString;
-            record.RetryCount = document[StringTable.GetString407()].AsInt32;
-            record.Generation = document[StringTable.GetString408()].AsInt64;
-            record.Revision = document[StringTable.GetString409()].AsInt64;
+            record.StatusCode = document[StringTable.GetString407()].AsInt32;
+            record.SamplesSent = document[StringTable.GetString408()].AsInt64;
+            record.FramesReceived = document[StringTable.GetString409()].AsInt64;
             foreach (BsonValue item in document[StringTable.GetString304()].AsArray)
             {
                 BsonDocument header = item.AsDocument;
@@ -209,17 +208,17 @@ namespace App
 
         internal string Callee = StringTable.GetString12();
 
-        internal string Direction = StringTable.GetString361();
+        internal string CallState = StringTable.GetString361();
 
         internal string Note = StringTable.GetString12();
 
-        internal string Route = StringTable.GetString12();
+        internal string AuthName = StringTable.GetString12();
 
-        internal string Tag = StringTable.GetString12();
+        internal string ServerAddress = StringTable.GetString12();
 
-        internal string Remote = StringTable.GetString12();
+        internal string Transport = StringTable.GetString12();
 
-        internal string Local = StringTable.GetString12();
+        internal string Codecs = StringTable.GetString12();
 
         internal string Target = StringTable.GetString12();
 

@@ -20,7 +20,7 @@ namespace App
     /// </summary>
     internal sealed class SipCallClient : IDisposable
     {
-        #region 字段
+        #region Fields
 
         /// <summary>
         /// Guards currentRecord, hangUpRequested and the audio and media fields that are read
@@ -57,7 +57,7 @@ namespace App
 
         #endregion
 
-        #region 属性
+        #region Properties
 
         internal bool IsRegistered
         {
@@ -90,7 +90,7 @@ namespace App
 
         #endregion
 
-        #region 事件
+        #region Events
 
         /// <summary>
         /// Lock-free add and remove: if another thread swapped the delegate between the read and
@@ -186,7 +186,7 @@ namespace App
 
         internal SipCallClient(SessionDatabase database) => this.database = database;
 
-        #region 实用程序 —— 事件触发器
+        #region Utilities: event raisers
 
         /// <summary>
         /// Splits the body on CR and LF, dropping empty lines, and forwards only lines matching the
@@ -214,7 +214,7 @@ namespace App
 
         #endregion
 
-        #region 实用程序 —— 通话状态
+        #region Utilities: call state
 
         /// <summary>
         /// Replaces any previous transport and registration and begins registering. It refuses
@@ -232,7 +232,7 @@ namespace App
             accountSettings.Validate();
             settings = accountSettings;
 
-            IPAddress[] addresses = await Task.Run(() => Dns.GetHostAddresses(accountSettings.UserName));
+            IPAddress[] addresses = await Task.Run(() => Dns.GetHostAddresses(accountSettings.Server));
 
             if (disposed || startGeneration != generation) return;
 
@@ -270,7 +270,7 @@ namespace App
             SIPURI fromUri = SIPURI.ParseSIPURI(Resources.StringTable.GetString874() + accountSettings.AuthName + Resources.StringTable.GetString877());
 
             // The last argument, 300, is the requested registration expiry.
-            registration = new SIPRegistrationUserAgent(transport, sipEndPoint, contactUri, accountSettings.DisplayText(), accountSettings.Comment, null, accountSettings.Identity(), fromUri, 300);
+            registration = new SIPRegistrationUserAgent(transport, sipEndPoint, contactUri, accountSettings.DisplayText(), accountSettings.Password, null, accountSettings.ServerAddress(), fromUri, 300);
             // Events are handled only while registration still refers to this instance. Teardown
             // nulls the field before stopping it, so events from an old or stopping registration
             // are ignored.
@@ -342,12 +342,12 @@ namespace App
             {
                 if (currentRecord == null) return;
 
-                currentRecord.Direction = state;
+                currentRecord.CallState = state;
 
                 if (response != null)
                 {
-                    // RetryCount holds the last SIP status code and Note holds its reason phrase.
-                    currentRecord.RetryCount = (int)response.Status;
+                    // StatusCode holds the last SIP status code and Note holds its reason phrase.
+                    currentRecord.StatusCode = (int)response.Status;
                     currentRecord.Note = response.ReasonPhrase;
                 }
 
@@ -360,7 +360,7 @@ namespace App
         }
 
         /// <summary>
-        ///     假定锁被抓住。
+        /// Assumes stateLock is held.
         /// </summary>
         private void PublishRecord()
         {
@@ -368,10 +368,10 @@ namespace App
 
             if (audioEndpoint != null)
             {
-                // Generation holds samples sent by the audio source and Revision holds frames
-                // received by the sink.
-                currentRecord.Generation = Interlocked.Read(ref audioEndpoint.sourceSamplesSent);
-                currentRecord.Revision = Interlocked.Read(ref audioEndpoint.sinkFramesReceived);
+                // SamplesSent counts what the audio source sent and FramesReceived what the sink
+                // received.
+                currentRecord.SamplesSent = Interlocked.Read(ref audioEndpoint.sourceSamplesSent);
+                currentRecord.FramesReceived = Interlocked.Read(ref audioEndpoint.sinkFramesReceived);
             }
 
             database.QueueSave(currentRecord);
@@ -393,15 +393,15 @@ namespace App
                 if (disposed || !IsRegistered || userAgent == null) throw new InvalidOperationException(Resources.StringTable.GetString880());
                 if (HasActiveCall) throw new InvalidOperationException(Resources.StringTable.GetString881());
 
-                string destination = CallTarget.ResolveDestination(number, settings.Proxy, settings.AutoRegister, settings.Enabled);
+                string destination = CallTarget.ResolveDestination(number, settings.DialRule, settings.AutoRegister, settings.Enabled);
 
                 SessionRecord record = new SessionRecord
                 {
                     Caller = number,
                     Callee = destination,
-                    Route = settings.AuthName,
-                    Tag = settings.Identity(),
-                    Remote = settings.Transport,
+                    AuthName = settings.AuthName,
+                    ServerAddress = settings.ServerAddress(),
+                    Transport = settings.Transport,
                     Summary = target == null ? Resources.StringTable.GetString12() : target.Summary,
                     Target = target == null ? Resources.StringTable.GetString882() : target.Target,
                     Detail = target == null ? Resources.StringTable.GetString12() : target.Detail,
@@ -424,7 +424,7 @@ namespace App
 
                 try
                 {
-                    audioEndpoint = new NAudioEndpoint(NAudioEndpoint.FindDeviceIndex(NAudioEndpoint.GetWaveInDeviceNames(), settings.Registrar), NAudioEndpoint.FindDeviceIndex(NAudioEndpoint.GetRenderDeviceNames(), settings.Outbound));
+                    audioEndpoint = new NAudioEndpoint(NAudioEndpoint.FindDeviceIndex(NAudioEndpoint.GetWaveInDeviceNames(), settings.InputDevice), NAudioEndpoint.FindDeviceIndex(NAudioEndpoint.GetRenderDeviceNames(), settings.OutputDevice));
                     audioEndpoint.OnAudioSourceError += OnAudioSourceError;
                     audioEndpoint.OnAudioSinkError += OnAudioSinkError;
 
@@ -454,8 +454,8 @@ namespace App
                     mediaSession.OnRtpPacketReceived += OnRtpPacketReceived;
                     mediaSession.OnAudioFormatsNegotiated += OnAudioFormatsNegotiated;
 
-                    string destinationUri = (settings.Transport == Resources.StringTable.GetString263() ? Resources.StringTable.GetString875() : Resources.StringTable.GetString874()) + destination + Resources.StringTable.GetString876() + settings.Identity() + (settings.Transport == Resources.StringTable.GetString261() ? Resources.StringTable.GetString12() : Resources.StringTable.GetString883() + settings.Transport.ToLowerInvariant());
-                    SIPCallDescriptor callDescriptor = new SIPCallDescriptor(settings.AuthName, settings.Comment, destinationUri, Resources.StringTable.GetString874() + settings.AuthName + Resources.StringTable.GetString876() + settings.ServerHost(), destinationUri, null, null, settings.DisplayText(), SIPCallDirection.Out, Resources.StringTable.GetString884());
+                    string destinationUri = (settings.Transport == Resources.StringTable.GetString263() ? Resources.StringTable.GetString875() : Resources.StringTable.GetString874()) + destination + Resources.StringTable.GetString876() + settings.ServerAddress() + (settings.Transport == Resources.StringTable.GetString261() ? Resources.StringTable.GetString12() : Resources.StringTable.GetString883() + settings.Transport.ToLowerInvariant());
+                    SIPCallDescriptor callDescriptor = new SIPCallDescriptor(settings.AuthName, settings.Password, destinationUri, Resources.StringTable.GetString874() + settings.AuthName + Resources.StringTable.GetString876() + settings.ServerHost(), destinationUri, null, null, settings.DisplayText(), SIPCallDirection.Out, Resources.StringTable.GetString884());
 
                     // 45 is passed as the ring timeout. A false result means the call was not
                     // answered, and it is finished as such here.
@@ -494,17 +494,17 @@ namespace App
                 // normal end if the call was answered, and as cancelled otherwise.
                 if (hangUpRequested) state = currentRecord.StartTicks != 0L ? Resources.StringTable.GetString68() : Resources.StringTable.GetString347();
 
-                currentRecord.Direction = state;
+                currentRecord.CallState = state;
                 currentRecord.EndTicks = DateTime.UtcNow.Ticks;
 
-                if (statusCode != 0) currentRecord.RetryCount = statusCode;
+                if (statusCode != 0) currentRecord.StatusCode = statusCode;
                 currentRecord.Note = reason;
 
                 // An audio device error takes precedence over the call outcome. Otherwise an
                 // answered call that never received RTP gets a note about missing audio.
                 if (audioEndpoint != null && !string.IsNullOrEmpty(audioEndpoint.lastError))
                 {
-                    currentRecord.Direction = Resources.StringTable.GetString348();
+                    currentRecord.CallState = Resources.StringTable.GetString348();
                     currentRecord.Note += Resources.StringTable.GetString349() + audioEndpoint.lastError;
                 }
                 else if (currentRecord.StartTicks > 0L && Interlocked.Read(ref rtpPacketsReceived) == 0L) currentRecord.Note += Resources.StringTable.GetString350();
@@ -557,14 +557,14 @@ namespace App
 
         /// <summary>
         /// Connection-related changes force a Teardown, so StartAsync must be called again. Device
-        /// and proxy values are validated and stored either way.
+        /// and dial-rule values are validated and stored either way.
         /// </summary>
         internal void ApplySettings(AccountSettings newSettings)
         {
             newSettings.Validate();
-            StoreDirectoryPaths(newSettings.Registrar, newSettings.Outbound, newSettings.Proxy);
+            StoreDevicesAndDialRule(newSettings.InputDevice, newSettings.OutputDevice, newSettings.DialRule);
 
-            bool changed = settings != null && (settings.UserName != newSettings.UserName || settings.Port != newSettings.Port || settings.Transport != newSettings.Transport || settings.AuthName != newSettings.AuthName || settings.DisplayName != newSettings.DisplayName || settings.Comment != newSettings.Comment || settings.Domain != newSettings.Domain);
+            bool changed = settings != null && (settings.Server != newSettings.Server || settings.Port != newSettings.Port || settings.Transport != newSettings.Transport || settings.AuthName != newSettings.AuthName || settings.DisplayName != newSettings.DisplayName || settings.Password != newSettings.Password || settings.Domain != newSettings.Domain);
             if (changed) Teardown();
 
             settings = newSettings;
@@ -574,19 +574,19 @@ namespace App
         /// Throws during a call. FindDeviceIndex and ValidateRule are called only for their
         /// validation, and their results are discarded.
         /// </summary>
-        internal void StoreDirectoryPaths(string registrar, string outbound, string proxy)
+        internal void StoreDevicesAndDialRule(string inputDevice, string outputDevice, string dialRule)
         {
             if (HasActiveCall) throw new InvalidOperationException(Resources.StringTable.GetString353());
 
-            NAudioEndpoint.FindDeviceIndex(NAudioEndpoint.GetWaveInDeviceNames(), registrar);
-            NAudioEndpoint.FindDeviceIndex(NAudioEndpoint.GetRenderDeviceNames(), outbound);
-            CallTarget.ValidateRule(Resources.StringTable.GetString354(), proxy);
+            NAudioEndpoint.FindDeviceIndex(NAudioEndpoint.GetWaveInDeviceNames(), inputDevice);
+            NAudioEndpoint.FindDeviceIndex(NAudioEndpoint.GetRenderDeviceNames(), outputDevice);
+            CallTarget.ValidateRule(Resources.StringTable.GetString354(), dialRule);
 
             if (settings != null)
             {
-                settings.Registrar = registrar;
-                settings.Outbound = outbound;
-                settings.Proxy = proxy;
+                settings.InputDevice = inputDevice;
+                settings.OutputDevice = outputDevice;
+                settings.DialRule = dialRule;
             }
         }
 
@@ -659,7 +659,7 @@ namespace App
             Teardown();
         }
 
-        #region SIPTransport 事件处理程序
+        #region SIPTransport event handlers
 
         /// <summary>
         /// Only INVITEs are traced, with endpoints and selected SDP lines.
@@ -675,7 +675,7 @@ namespace App
 
         #endregion
 
-        #region SIPUserAgent 事件处理程序
+        #region SIPUserAgent event handlers
 
         private void OnCallTrying(ISIPClientUserAgent agent, SIPResponse response)
             => UpdateCallState(Resources.StringTable.GetString361(), response);
@@ -717,7 +717,7 @@ namespace App
 
         #endregion
 
-        #region VoIPMediaSession 事件处理程序
+        #region VoIPMediaSession event handlers
 
         private void OnRtpPacketReceived(IPEndPoint remoteEndPoint, SDPMediaTypesEnum mediaType, RTPPacket packet)
         {
@@ -733,7 +733,7 @@ namespace App
                 if (currentRecord != null)
                 {
                     // The negotiated codecs are stored on the record and published immediately.
-                    currentRecord.Local = string.Join(Resources.StringTable.GetString371(), formats.Select(format => format.Codec.ToString()));
+                    currentRecord.Codecs = string.Join(Resources.StringTable.GetString371(), formats.Select(format => format.Codec.ToString()));
 
                     PublishRecord();
                 }
