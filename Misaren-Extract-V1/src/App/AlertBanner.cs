@@ -14,15 +14,14 @@ internal sealed class Alert {
     internal double Start, End;
     internal static Alert Parse(object m) {
         var d = SignedApiClient.AsDictionary(m);
-        Alert n;
-        var o = n = new Alert { Id = SignedApiClient.GetString(d, StringTable.GetString0()), Text = SignedApiClient.GetString(d, StringTable.GetString1()), Kind = SignedApiClient.GetString(d, StringTable.GetString2()), Sequence = SignedApiClient.GetLong(d, StringTable.GetString3()), Start = Convert.ToDouble(d[StringTable.GetString4()]), End = Convert.ToDouble(d[StringTable.GetString5()]) };
+        var alert = new Alert { Id = SignedApiClient.GetString(d, StringTable.GetString0()), Text = SignedApiClient.GetString(d, StringTable.GetString1()), Kind = SignedApiClient.GetString(d, StringTable.GetString2()), Sequence = SignedApiClient.GetLong(d, StringTable.GetString3()), Start = Convert.ToDouble(d[StringTable.GetString4()]), End = Convert.ToDouble(d[StringTable.GetString5()]) };
         // Text must be 1 to 600 characters with no control characters, and End must be strictly
         // after Start.
-        if (!Regex.IsMatch(o.Id, StringTable.GetString6()) || o.Text.Length < 1 || o.Text.Length > 600 ||
-            o.Text.Any(char.IsControl) || !new[] { StringTable.GetString7(), StringTable.GetString8(), StringTable.GetString9() }.Contains(o.Kind) ||
-            o.Sequence < 1 || double.IsNaN(o.Start) || double.IsInfinity(o.Start) ||
-            double.IsNaN(o.End) || double.IsInfinity(o.End) || o.End <= o.Start) throw new Exception(StringTable.GetString10());
-        return n;
+        if (!Regex.IsMatch(alert.Id, StringTable.GetString6()) || alert.Text.Length < 1 || alert.Text.Length > 600 ||
+            alert.Text.Any(char.IsControl) || !new[] { StringTable.GetString7(), StringTable.GetString8(), StringTable.GetString9() }.Contains(alert.Kind) ||
+            alert.Sequence < 1 || double.IsNaN(alert.Start) || double.IsInfinity(alert.Start) ||
+            double.IsNaN(alert.End) || double.IsInfinity(alert.End) || alert.End <= alert.Start) throw new Exception(StringTable.GetString10());
+        return alert;
     }
 }
 internal sealed class Banner : Control {
@@ -70,13 +69,13 @@ internal sealed class Banner : Control {
         receivedClock.Restart();
         // The batch key joins only Id and Sequence, so a resend with the same ids and sequences
         // keeps the current alert and its scroll position instead of restarting rotation.
-        if (rawBatch != raw) { rawBatch = raw; current = null; pick(); }
-        else if (current != null) { current = pending.FirstOrDefault(n => n.Id == current.Id); if (current == null) pick(); }
+        if (rawBatch != raw) { rawBatch = raw; current = null; Pick(); }
+        else if (current != null) { current = pending.FirstOrDefault(n => n.Id == current.Id); if (current == null) Pick(); }
         if (pending.Count > 0) timer.Start(); else { timer.Stop(); current = null; Visible = false; }
     }
     internal void Clear() { pending.Clear(); current = null; rawBatch = StringTable.GetString12(); timer.Stop(); Visible = false; }
     private static string Raw(Alert n) => string.Concat(n.Id, StringTable.GetString20(), n.Sequence);
-    private void pick() {
+    private void Pick() {
         long now = nowMs();
         // Start and End are compared with the millisecond value from nowMs, so they must be given
         // in the same unit.
@@ -103,7 +102,7 @@ internal sealed class Banner : Control {
         // A batch not refreshed for 45 s is treated as stale and the banner is cleared and hidden.
         if (batchAge.TotalSeconds > 45) { Clear(); return; }
         // When no alert is visible the timer stops; only a later SetAlerts restarts it.
-        if (current == null || current.End <= now || current.Start > now) { pick(); if (current == null) { timer.Stop(); return; } }
+        if (current == null || current.End <= now || current.Start > now) { Pick(); if (current == null) { timer.Stop(); return; } }
         double seconds = clock.Elapsed.TotalSeconds;
         // Delta is capped at 0.2 s so a stalled or late tick advances the scroll by at most one
         // small step instead of jumping. Resetting shownAt each tick makes the next delta cover
@@ -113,8 +112,8 @@ internal sealed class Banner : Control {
             // Scroll speed is 65 px/s at the design height of 56 and scales with Height, e.g. 112
             // px tall gives 130 px/s. Once the text plus its 40 px gap has fully passed, the next
             // alert is picked.
-            if (SystemInformation.IsMenuAnimationEnabled) { shift += (float)(delta * 65 * Height / 56); if (shift > contentWidth + 40) pick(); }
-            else if (seconds >= resumeAt + 12) pick();
+            if (SystemInformation.IsMenuAnimationEnabled) { shift += (float)(delta * 65 * Height / 56); if (shift > contentWidth + 40) Pick(); }
+            else if (seconds >= resumeAt + 12) Pick();
         }
         Invalidate();
     }

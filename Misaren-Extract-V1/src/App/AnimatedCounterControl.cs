@@ -107,10 +107,10 @@ namespace App
         {
             var elapsed = (DateTime.UtcNow - this.animationStart).TotalSeconds;
             var progress = Math.Min(1, Math.Max(0, elapsed / 0.55));
-            var currentTraces = this.startValue + (long)((this.targetValue - this.startValue) * (1 - Math.Pow(1 - progress, 3)));
+            var currentValue = this.startValue + (long)((this.targetValue - this.startValue) * (1 - Math.Pow(1 - progress, 3)));
             // The cast truncates toward startValue, and the Math.Min stops the value from passing
             // the target.
-            this.SetDisplayedValue(Math.Min(this.targetValue, currentTraces));
+            this.SetDisplayedValue(Math.Min(this.targetValue, currentValue));
             if (elapsed >= 1.25) { this.SetDisplayedValue(this.targetValue); this.animationTimer.Stop(); }
             Invalidate();
         }
@@ -135,11 +135,11 @@ namespace App
             var width = ClientSize.Width; var height = ClientSize.Height;
             // Very small sizes draw nothing at all, not even the focus rectangle.
             if (width < 40 || height < 80) return;
-            var red = Theme.AccentTeal; var white = Color.FromArgb(145, 165, 194);
-            var amber = Color.FromArgb(232, 241, 255); var dark = Color.FromArgb(40, 64, 93);
-            DrawText(graphics, StringTable.Ek(), this.titleFont, red, new Rectangle(7, 7, width - 14, 20));
-            DrawText(graphics, this.GetKindLabel(), this.labelFont, white, new Rectangle(7, 29, width - 14, 20));
-            if (height >= 270) DrawText(graphics, StringTable.EL(), this.labelFont, white, new Rectangle(7, 49, width - 14, 18));
+            var accent = Theme.AccentTeal; var muted = Color.FromArgb(145, 165, 194);
+            var light = Color.FromArgb(232, 241, 255); var dark = Color.FromArgb(40, 64, 93);
+            DrawText(graphics, StringTable.Ek(), this.titleFont, accent, new Rectangle(7, 7, width - 14, 20));
+            DrawText(graphics, this.GetKindLabel(), this.labelFont, muted, new Rectangle(7, 29, width - 14, 20));
+            if (height >= 270) DrawText(graphics, StringTable.EL(), this.labelFont, muted, new Rectangle(7, 49, width - 14, 18));
             var elapsed = (DateTime.UtcNow - this.animationStart).TotalSeconds;
             // Same 1.25 s window as AdvanceAnimation. The elapsed >= 0 check keeps a backwards
             // clock change from showing particles.
@@ -153,7 +153,6 @@ namespace App
             if (height >= 160)
             {
                 using var pen = new Pen(dark, 1.2F);
-                using var redPen = new Pen(red, 1.8F);
                 if (this.circularView)
                 {
                     graphics.DrawEllipse(pen, cx - radius, cy - radius, radius * 2, radius * 2);
@@ -164,7 +163,7 @@ namespace App
                 {
                     graphics.DrawLines(pen, new[] { new PointF(15F, cy + 15F), new PointF(cx - 20, cy - 17), new PointF(cx + 18, cy + 17), new PointF(width - 15F, cy - 15F) });
                     using var nodeBrush = new SolidBrush(dark);
-                    foreach (var nodeX in new[] { 15F, cx - 20, cx + 18, width - 15F }) { var px = (float)nodeX; graphics.FillEllipse(nodeBrush, px - 3, cy - 3, 6, 6); }
+                    foreach (var nodeX in new[] { 15F, cx - 20, cx + 18, width - 15F }) graphics.FillEllipse(nodeBrush, nodeX - 3, cy - 3, 6, 6);
                 }
                 if (transitioning)
                     for (var i = 0; i < 6; i++)
@@ -183,23 +182,23 @@ namespace App
                             // 15 px on each side, and follow 1.5 sine periods.
                             qx = 15F + (width - 30) * (float)phase; qy = cy + (float)Math.Sin(phase * Math.PI * 3) * 17F;
                         }
-                        using var haloBrush = new SolidBrush(Color.FromArgb(24, red)); graphics.FillEllipse(haloBrush, qx - 9, qy - 9, 18, 18);
-                        using var particleBrush = new SolidBrush(i % 2 == 0 ? red : Color.FromArgb(96, 165, 250)); graphics.FillEllipse(particleBrush, qx - 2.5f, qy - 2.5f, 5, 5);
+                        using var haloBrush = new SolidBrush(Color.FromArgb(24, accent)); graphics.FillEllipse(haloBrush, qx - 9, qy - 9, 18, 18);
+                        using var particleBrush = new SolidBrush(i % 2 == 0 ? accent : Color.FromArgb(96, 165, 250)); graphics.FillEllipse(particleBrush, qx - 2.5f, qy - 2.5f, 5, 5);
                     }
-                DrawText(graphics, StringTable.El(), this.valueFont, amber, new Rectangle((int)cx - 13, (int)cy - 13, 26, 26), TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                DrawText(graphics, StringTable.El(), this.valueFont, light, new Rectangle((int)cx - 13, (int)cy - 13, 26, 26), TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             }
             var textTop = height >= 160 ? height - 68 : 58;
-            DrawText(graphics, this.delta > 0 ? StringTable.ED() + this.delta.ToString(StringTable.GetString140()) : StringTable.GetString314(), this.valueFont, amber, new Rectangle(7, textTop, width - 14, 27));
-            DrawText(graphics, this.delta > 0 ? StringTable.Em() : StringTable.EM(), this.labelFont, white, new Rectangle(7, textTop + 27, width - 14, 18));
+            DrawText(graphics, this.delta > 0 ? StringTable.ED() + this.delta.ToString(StringTable.GetString140()) : StringTable.GetString314(), this.valueFont, light, new Rectangle(7, textTop, width - 14, 27));
+            DrawText(graphics, this.delta > 0 ? StringTable.Em() : StringTable.EM(), this.labelFont, muted, new Rectangle(7, textTop + 27, width - 14, 18));
             if (height >= 180)
             {
                 // Shows the smallest power of ten above the target, from 1000 up to 10^12.
                 // Example: a target of 4500 gives 10000, and a target of exactly 1000 gives 10000.
                 var scale = 1000L;
                 while (scale <= this.targetValue && scale < 1000000000000L) scale *= 10;
-                DrawText(graphics, StringTable.EN() + scale.ToString(StringTable.GetString140()), this.labelFont, red, new Rectangle(7, height - 20, width - 14, 18));
+                DrawText(graphics, StringTable.EN() + scale.ToString(StringTable.GetString140()), this.labelFont, accent, new Rectangle(7, height - 20, width - 14, 18));
             }
-            if (Focused) ControlPaint.DrawFocusRectangle(graphics, new Rectangle(2, 2, width - 5, height - 5), white, BackColor);
+            if (Focused) ControlPaint.DrawFocusRectangle(graphics, new Rectangle(2, 2, width - 5, height - 5), muted, BackColor);
         }
 
         protected override void Dispose(bool disposing)

@@ -12,17 +12,17 @@ namespace App
         /// Builds an auto-sized bold 8pt caption meant to sit above an input field; the 8px bottom
         /// margin spaces it from the field below.
         /// </summary>
-        private static Label CreateCaptionLabel(string ba)
+        private static Label CreateCaptionLabel(string text)
         {
-            Label bb = new Label();
-            bb.Text = ba;
-            bb.AutoSize = true;
-            bb.Font = Theme.CreateFont(8f, FontStyle.Bold);
+            Label label = new Label();
+            label.Text = text;
+            label.AutoSize = true;
+            label.Font = Theme.CreateFont(8f, FontStyle.Bold);
             // Tag is set from the string table so these captions can be told apart from other
             // labels.
-            bb.Tag = StringTable.GetString73();
-            bb.Margin = new Padding(0, 0, 0, 8);
-            return bb;
+            label.Tag = StringTable.GetString73();
+            label.Margin = new Padding(0, 0, 0, 8);
+            return label;
         }
 
         #endregion

@@ -87,24 +87,24 @@ namespace App
             // endpoint.
             if (string.IsNullOrWhiteSpace(name)) return -1;
 
-            var num = Array.IndexOf(names, name);
+            var index = Array.IndexOf(names, name);
 
-            if (num == -1)
+            if (index == -1)
             {
                 // Prefix matching is tried only after an exact match fails. No match or several
                 // matches both throw, so an ambiguous prefix never picks a device silently.
-                var source = names.Select((n, i) => new Pair<string, int>(n, i)).Where(p => p.First().StartsWith(name, StringComparison.OrdinalIgnoreCase)).ToArray();
+                var matches = names.Select((n, i) => Tuple.Create(n, i)).Where(p => p.Item1.StartsWith(name, StringComparison.OrdinalIgnoreCase)).ToArray();
 
-                switch (source.Length)
+                switch (matches.Length)
                 {
                     case 1:
-                        return source[0].Second();
+                        return matches[0].Item2;
                     default:
                         throw new InvalidOperationException(StringTable.GetString226());
                 }
             }
 
-            return num;
+            return index;
         }
 
         public List<AudioFormat> GetAudioSourceFormats() => formats.ToList();

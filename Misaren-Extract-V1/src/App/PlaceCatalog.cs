@@ -20,7 +20,7 @@ namespace App
         /// Breaks text into base letters and combining marks (FormD), drops the marks and
         /// lowercases. Example: an accented é becomes plain e. Null is treated as empty.
         /// </summary>
-        internal static string Normalize2(string text)
+        internal static string RemoveDiacritics(string text)
         {
             var builder = new StringBuilder();
             var normalized = (text ?? StringTable.GetString12()).Normalize(NormalizationForm.FormD);
@@ -34,23 +34,23 @@ namespace App
 
         internal IEnumerable<Place> Search(string query)
         {
-            var normalizedQuery = Normalize2(query);
+            var normalizedQuery = RemoveDiacritics(query);
             // Names are matched by diacritic-insensitive substring. Aliases are matched by
             // case-insensitive prefix on the trimmed raw query, without accent folding. The result
             // stops at 60 matches.
-            return this.Places.Where(x => Normalize2(x.Name).Contains(normalizedQuery) || x.Aliases.Any(y => y.StartsWith(query.Trim(), StringComparison.OrdinalIgnoreCase))).Take(60);
+            return this.Places.Where(x => RemoveDiacritics(x.Name).Contains(normalizedQuery) || x.Aliases.Any(y => y.StartsWith(query.Trim(), StringComparison.OrdinalIgnoreCase))).Take(60);
         }
         internal HashSet<string> NamesNear(double latitude, double longitude, double radiusKm)
         {
-            var hashSet = new HashSet<string>(StringComparer.Ordinal);
+            var names = new HashSet<string>(StringComparer.Ordinal);
             foreach (var place in this.Places)
             {
                 // The 1e-08 margin keeps places at exactly the radius included despite
                 // floating-point rounding.
                 if (ColumnMatcher.HaversineKm(latitude, longitude, place.Latitude, place.Longitude) <= radiusKm + 1e-08)
-                    foreach (var alias in place.Aliases) hashSet.Add(ColumnMatcher.NormalizeName(alias));
+                    foreach (var alias in place.Aliases) names.Add(ColumnMatcher.NormalizeName(alias));
             }
-            return hashSet;
+            return names;
         }
         internal static PlaceCatalog Load(string path)
         {

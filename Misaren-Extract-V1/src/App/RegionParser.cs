@@ -19,10 +19,9 @@ namespace App
             foreach (var feature in SignedApiClient.AsArray(document[StringTable.Ep()]))
             {
                 var properties = SignedApiClient.AsDictionary(feature);
-                var newRegion = new Region();
-                newRegion.Name = SignedApiClient.GetString(properties, StringTable.GetString0());
-                newRegion.Code = SignedApiClient.GetString(properties, StringTable.GetString179());
-                var region = newRegion;
+                var region = new Region();
+                region.Name = SignedApiClient.GetString(properties, StringTable.GetString0());
+                region.Code = SignedApiClient.GetString(properties, StringTable.GetString179());
                 if (properties.ContainsKey(StringTable.EQ()) && properties[StringTable.EQ()] != null)
                 {
                     var geometry = SignedApiClient.AsDictionary(properties[StringTable.EQ()]);
