@@ -30,7 +30,7 @@ sealed class Criterion : GroupBox
 {
     private readonly CheckedListBox list = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true, BorderStyle = BorderStyle.None, IntegralHeight = false };
     private readonly TextBox search = new TextBox { Dock = DockStyle.Top };
-    private readonly Button all = new ModernButton { Text = "Tout cocher", AutoSize = true }, none = new ModernButton { Text = "Tout décocher", AutoSize = true }, more = new ModernButton { Text = "Plus", AutoSize = true };
+    private readonly Button all = new Button { Text = "Tout cocher", AutoSize = true }, none = new Button { Text = "Tout décocher", AutoSize = true }, more = new Button { Text = "Plus", AutoSize = true };
     internal string Step;
     internal readonly Dictionary<string, RowChoice> Selected = new Dictionary<string, RowChoice>();
     internal object[] Columns = new object[0]; internal List<RowChoice> Rows = new List<RowChoice>();

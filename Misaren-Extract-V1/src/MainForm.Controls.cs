@@ -12,8 +12,6 @@ sealed class PageHost:Panel{
  internal void AddPages(params Control[] pages){foreach(Control c in pages){c.Dock=DockStyle.Fill;c.Visible=list.Count==index;list.Add(c);Controls.Add(c);}}
  internal int SelectedIndex{get{return index;}set{if(value==index)return;index=value;for(int i=0;i<list.Count;i++)list[i].Visible=i==value;if(SelectedIndexChanged!=null)SelectedIndexChanged(this,EventArgs.Empty);}}
 }
-sealed class ModernButton:Button{}
-sealed class ModernCombo:ComboBox{}
 /// <summary>
 /// A panel drawn with a one-pixel border in the Border colour.
 /// </summary>

@@ -40,10 +40,10 @@ sealed partial class MainForm : Form {
   // Setting shuttingDown before stopping the timers makes ShowError ignore errors from calls that
   // finish while the form closes.
   FormClosing+=(s,e)=>{shuttingDown=true;poll.Stop();debounce.Stop();};Shown+=OnReady;}
- static ComboBox Combo(){var combo=new ModernCombo{DropDownStyle=ComboBoxStyle.DropDownList,Margin=new Padding(4),IntegralHeight=false,DropDownHeight=300,DrawMode=DrawMode.OwnerDrawFixed,ItemHeight=20};
+ static ComboBox Combo(){var combo=new ComboBox{DropDownStyle=ComboBoxStyle.DropDownList,Margin=new Padding(4),IntegralHeight=false,DropDownHeight=300,DrawMode=DrawMode.OwnerDrawFixed,ItemHeight=20};
   combo.DrawItem+=(s,e)=>{e.DrawBackground();string text=e.Index>=0?combo.GetItemText(combo.Items[e.Index]):combo.Text;
    TextRenderer.DrawText(e.Graphics,text,combo.Font,e.Bounds,(e.State&DrawItemState.Selected)!=0?SystemColors.HighlightText:combo.ForeColor,TextFormatFlags.VerticalCenter|TextFormatFlags.EndEllipsis);e.DrawFocusRectangle();};return combo;}
- static Button Button(string text){return new ModernButton{Text=text,AutoSize=true,Height=34,Padding=new Padding(8,3,8,3),Margin=new Padding(4),
+ static Button Button(string text){return new Button{Text=text,AutoSize=true,Height=34,Padding=new Padding(8,3,8,3),Margin=new Padding(4),
   FlatStyle=FlatStyle.Flat,BackColor=Color.White,ForeColor=Color.FromArgb(37,53,75)};}
  static FlowLayoutPanel Flow(){return new FlowLayoutPanel{Dock=DockStyle.Fill,WrapContents=false,AutoScroll=true};}
  void ShowError(string message){if(!shuttingDown){status.ForeColor=Color.Firebrick;status.Text=message;}}
