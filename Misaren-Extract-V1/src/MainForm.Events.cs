@@ -72,7 +72,6 @@ internal sealed partial class MainForm : Form
     {
         public int step;
         public MainForm form;
-        public StepLoader() { }
         public Task Load()
         {
             return form.LoadStep(step, false);

@@ -284,7 +284,7 @@ namespace App
         }
 
         [Obsolete("Use GotEncodedMediaFrame instead.")]
-        public void GotAudioRtp(System.Net.IPEndPoint remoteEndPoint, uint ssrc, uint seqnum, uint timestamp, int payloadID, bool marker, byte[] payload) => GotEncodedMediaFrame(new EncodedAudioFrame(0, sourceFormat, (uint)20, payload));
+        public void GotAudioRtp(System.Net.IPEndPoint remoteEndPoint, uint ssrc, uint seqnum, uint timestamp, int payloadID, bool marker, byte[] payload) => GotEncodedMediaFrame(new EncodedAudioFrame(0, sourceFormat, 20, payload));
 
         public Task PauseAudio()
         {

@@ -113,7 +113,7 @@ namespace App.Selection
                     {
                         // A doubled quote inside a quoted field is an escaped literal quote; a
                         // single one closes the field.
-                        if (reader.Peek() == (int)'"') { reader.Read(); field.Append('"'); }
+                        if (reader.Peek() == '"') { reader.Read(); field.Append('"'); }
                         else { inQuotes = false; afterQuote = true; }
                     }
                     else field.Append(ch);
@@ -130,7 +130,7 @@ namespace App.Selection
                 {
                     // CRLF is consumed as one line end, so Windows files do not produce empty rows
                     // between records.
-                    if (ch == '\r' && reader.Peek() == (int)'\n') reader.Read();
+                    if (ch == '\r' && reader.Peek() == '\n') reader.Read();
                     fields.Add(field.ToString());
                     return fields.ToArray();
                 }
