@@ -5,14 +5,14 @@ using System.Windows.Forms;
 
 namespace App.Selection
 {
-    internal sealed class SelectionDialog : RoundedGroupBox
+    internal sealed class SelectionBox : RoundedGroupBox
     {
         /// <summary>
         /// Keyed by label, so two items with the same label count as one selection and the later
         /// one wins.
         /// </summary>
         internal readonly System.Collections.Generic.Dictionary<string, ValueList> SelectedItems = new System.Collections.Generic.Dictionary<string, ValueList>();
-        internal string DialogKey;
+        internal string Key;
         internal object[] SourceValues = new object[0];
         internal System.Collections.Generic.List<ValueList> AllItems = new System.Collections.Generic.List<ValueList>();
         internal bool ApplyVisible;
@@ -22,9 +22,9 @@ namespace App.Selection
         private readonly CheckedListBox itemList = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true, BorderStyle = BorderStyle.None, IntegralHeight = false };
         private readonly TextBox filterBox = new TextBox { Dock = DockStyle.Top };
         private readonly Button selectAllButton = new IconButton { Text = Resources.StringTable.GetSelectAllText(), AutoSize = true }, clearButton = new IconButton { Text = Resources.StringTable.GetClearText(), AutoSize = true }, applyButton = new IconButton { Text = Resources.StringTable.GetApplyText(), AutoSize = true };
-        internal SelectionDialog(string key, string title)
+        internal SelectionBox(string key, string title)
         {
-            DialogKey = key; Text = title; Width = 300; Height = 205; Padding = new Padding(12, 31, 12, 7); Font = Theme.CreateFont(9f); BackColor = System.Drawing.Color.White;
+            Key = key; Text = title; Width = 300; Height = 205; Padding = new Padding(12, 31, 12, 7); Font = Theme.CreateFont(9f); BackColor = System.Drawing.Color.White;
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 44, WrapContents = false }; buttons.Controls.AddRange(new Control[] { selectAllButton, clearButton, applyButton });
             var filterPanel = new RoundedInputPanel(filterBox) { Dock = DockStyle.Top, Height = 32, Padding = new Padding(9, 6, 9, 5) }; Controls.Add(itemList); Controls.Add(filterPanel); Controls.Add(buttons); itemList.ItemHeight = 23; filterBox.Margin = new Padding(0, 0, 0, 8);
             filterBox.TextChanged += (s, ev) => RefreshList();
