@@ -13,7 +13,7 @@ using Resources;
 
 namespace App
 {
-    internal sealed class MainForm2 : Form
+    internal sealed class DialerForm : Form
     {
         private readonly SignedApiClient apiClient;
         private readonly ExportService exportService;
@@ -77,7 +77,7 @@ namespace App
         private static TextBox CreateTextBox() => new TextBox { Width = 230 };
         private static ComboBox CreateComboBox() => new ComboBox { Width = 230, DropDownStyle = ComboBoxStyle.DropDownList };
 
-        internal MainForm2(SignedApiClient client)
+        internal DialerForm(SignedApiClient client)
         {
             apiClient = client;
             exportService = ExportService.ForClient(client);
